@@ -1,0 +1,8 @@
+namespace selmeRex.Core.Models
+{
+    public class AddressModel
+    {
+        public int id { get; set; }
+        public string name { get; set; }
+    }
+}

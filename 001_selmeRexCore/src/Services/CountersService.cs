@@ -1,0 +1,25 @@
+using selmeRex.Core.Interfaces.Services;
+using selmeRex.Core.Models;
+
+namespace selmeRex.Core.Services;
+public class CountersService : ICountersService
+{
+    private readonly IRestService restService;
+
+    public CountersService(IRestService restService)
+        => this.restService = restService;
+
+    public IList<CounterModel> GetCountersForLsk(string lskId)
+    {
+        var counters = restService.GetCounters(lskId)
+            .Result;
+
+        var countersWithVSLabel = new List<CounterModel>();
+        foreach (var counter in counters)
+        {
+            countersWithVSLabel.Add(counter);
+        }
+
+        return countersWithVSLabel;
+    }
+}

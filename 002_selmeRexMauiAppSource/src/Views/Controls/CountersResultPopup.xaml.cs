@@ -1,0 +1,26 @@
+using CommunityToolkit.Maui.Views;
+using selmeRex.Core.Models;
+
+namespace selmeRex.Maui.AppSource.Views.Controls;
+
+public partial class CountersResultPopup : Popup
+{
+    public List<CountersResultsPopupModel> Results
+    { get; set; }
+
+    public CountersResultPopup(double width, List<CountersResultsPopupModel> _results)
+	{
+        InitializeComponent();
+
+        Results = _results;
+
+        BindingContext = this;      
+    }
+
+  
+
+    private async void GoBack_Clicked(object sender, EventArgs e)
+    {
+        await CloseAsync();
+    }
+}

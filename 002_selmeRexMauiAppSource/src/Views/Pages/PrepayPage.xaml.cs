@@ -1,0 +1,439 @@
+using CommunityToolkit.Maui.Alerts;
+using CommunityToolkit.Maui.Core;
+using MauiSettings;
+using Microsoft.Maui.Controls.Shapes;
+using OnScreenSizeMarkup.Maui;
+using selmeRex.Maui.AppSource.Converters;
+using selmeRex.Maui.AppSource.Models;
+using selmeRex.Maui.AppSource.ViewModels;
+using SimpleToolkit.SimpleShell;
+using System.Text.Json;
+using System.Diagnostics.CodeAnalysis;
+using System.Net;
+using Microsoft.Maui.Graphics.Platform;
+
+namespace selmeRex.Maui.AppSource.Views.Pages;
+
+public partial class PrepayPage : ContentPage
+{
+    private readonly CancellationTokenSource _cancellationTokenSource;
+    private PrepayViewModel _viewModel;
+
+    private Grid rootGrid;
+    private Label sumToPayLabel;
+    private Label commissionLabel;
+    private InputKit.Shared.Controls.RadioButton sbpRadioButton;
+    private InputKit.Shared.Controls.RadioButton cardRadioButton;
+    private Grid appBar;
+    private Border closeButtonBorder;
+
+    public PrepayPage(PrepayViewModel prepayViewModel)
+    {
+        InitializeComponent();
+
+        _viewModel = prepayViewModel;
+        BindingContext = prepayViewModel;
+
+        _cancellationTokenSource = new CancellationTokenSource();
+
+        OnScreenSizeMarkup.Maui.OnScreenScaling.InitializeWithMode(OnScreenSizeMarkup.Maui.PageType.Content,
+            OnScreenSizeMarkup.Maui.ScaleFactor.High, (float)DeviceDisplay.MainDisplayInfo.Density);
+        OnScreenSizeMarkup.Maui.OnScreenScaling.AddReferenceSize(rootGrid, ScaleFactor.Higher);
+        OnScreenSizeMarkup.Maui.OnScreenScaling.AddReferenceSize(sumToPayLabel, ScaleFactor.Higher);
+        OnScreenSizeMarkup.Maui.OnScreenScaling.AddReferenceSize(commissionLabel, ScaleFactor.Higher);
+        OnScreenSizeMarkup.Maui.OnScreenScaling.AddReferenceSize(sbpRadioButton, ScaleFactor.Higher);
+        OnScreenSizeMarkup.Maui.OnScreenScaling.AddReferenceSize(cardRadioButton, ScaleFactor.Higher);
+        OnScreenSizeMarkup.Maui.OnScreenScaling.AddReferenceSize(appBar, ScaleFactor.Higher);
+    }
+
+    [MemberNotNull(nameof(rootGrid), nameof(sumToPayLabel), nameof(commissionLabel), nameof(sbpRadioButton),
+        nameof(cardRadioButton), nameof(appBar), nameof(closeButtonBorder))]
+    private void InitializeComponent()
+    {
+        Title = "PrepayPage";
+        Background = (Brush)FindStaticResource("DarkSecondaryBrush");
+
+        Resources.Add("DetailLabelStyle", new Style(typeof(Label))
+        {
+            Setters =
+            {
+                new Setter { Property = Label.TextTransformProperty, Value = TextTransform.Uppercase },
+                new Setter { Property = Label.FontFamilyProperty, Value = "TenorSans" },
+                new Setter { Property = Label.FontSizeProperty, Value = 12d },
+                new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Center },
+                new Setter { Property = Label.TextColorProperty, Value = FindStaticResource("DarkTertiaryColor") }
+            }
+        });
+        Resources.Add("DetailContentLabelStyle", new Style(typeof(Label))
+        {
+            Setters =
+            {
+                new Setter { Property = Label.FontFamilyProperty, Value = "RalewayRegular" },
+                new Setter { Property = Label.FontSizeProperty, Value = 12d },
+                new Setter { Property = Label.TextColorProperty, Value = FindStaticResource("TertiaryColor") }
+            }
+        });
+        Resources.Add("PeriodCodeToPeriodStringConverter", new PeriodCodeToPeriodStringConverter());
+        Resources.Add("PeriodStringToKeyConverter", new PeriodStringToKeyConverter());
+
+        var appBarHeight = Convert.ToDouble(FindStaticResource("AppBarHeight"));
+
+        rootGrid = new Grid
+        {
+            RowDefinitions =
+            {
+                new RowDefinition(GridLength.Star),
+                new RowDefinition(new GridLength(80))
+            }
+        };
+
+        var contentGrid = new Grid
+        {
+            RowDefinitions =
+            {
+                new RowDefinition(new GridLength(appBarHeight)),
+                new RowDefinition(GridLength.Auto),
+                new RowDefinition(new GridLength(1)),
+                new RowDefinition(GridLength.Star),
+                new RowDefinition(new GridLength(3)),
+                new RowDefinition(GridLength.Auto),
+                new RowDefinition(GridLength.Auto),
+                new RowDefinition(GridLength.Auto)
+            }
+        };
+
+        var distributionLabel = new Label
+        {
+            HorizontalOptions = LayoutOptions.Center,
+            HorizontalTextAlignment = TextAlignment.Center,
+            Style = (Style)Resources["DetailLabelStyle"],
+            Text = "Оплата будет распределена следующим образом:"
+        };
+        Grid.SetRow(distributionLabel, 1);
+        SetOnScreenSize(distributionLabel, Label.FontSizeProperty, "16", "15", "14");
+        contentGrid.Children.Add(distributionLabel);
+
+        var topSeparator = new Rectangle
+        {
+            Margin = new Thickness(20, 0, 20, 10),
+            HeightRequest = 1,
+            VerticalOptions = LayoutOptions.Fill
+        };
+        Grid.SetRow(topSeparator, 2);
+        topSeparator.SetDynamicResource(Shape.FillProperty, "DarkTertiaryColor");
+        contentGrid.Children.Add(topSeparator);
+
+        var prepayListView = new ListView
+        {
+            Margin = new Thickness(20, 16),
+            BackgroundColor = Colors.Transparent,
+            HorizontalOptions = LayoutOptions.Center,
+            HorizontalScrollBarVisibility = ScrollBarVisibility.Never,
+            SelectionMode = ListViewSelectionMode.None,
+            SeparatorVisibility = SeparatorVisibility.Default,
+            VerticalScrollBarVisibility = ScrollBarVisibility.Never,
+            IsGroupingEnabled = true,
+            GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate)
+        };
+        Grid.SetRow(prepayListView, 3);
+        prepayListView.SetDynamicResource(ListView.SeparatorColorProperty, "DarkTertiaryColor");
+        prepayListView.SetBinding(ListView.ItemsSourceProperty, "PrepayModels");
+
+        var headerGrid = new Grid
+        {
+            Padding = new Thickness(20, 10),
+            ColumnDefinitions =
+            {
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Auto)
+            },
+            ColumnSpacing = 15
+        };
+
+        var serviceHeaderLabel = new Label
+        {
+            FontSize = 14,
+            HorizontalOptions = LayoutOptions.Start,
+            VerticalOptions = LayoutOptions.Center,
+            VerticalTextAlignment = TextAlignment.Center,
+            FontAttributes = FontAttributes.Bold,
+            Text = "Услуга"
+        };
+        serviceHeaderLabel.SetDynamicResource(Label.TextColorProperty, "DarkTertiaryColor");
+        headerGrid.Children.Add(serviceHeaderLabel);
+
+        var sumHeaderLabel = new Label
+        {
+            FontSize = 14,
+            VerticalOptions = LayoutOptions.Center,
+            HorizontalOptions = LayoutOptions.End,
+            VerticalTextAlignment = TextAlignment.Center,
+            HorizontalTextAlignment = TextAlignment.End,
+            FontAttributes = FontAttributes.Bold,
+            Text = "Сумма"
+        };
+        Grid.SetColumn(sumHeaderLabel, 1);
+        sumHeaderLabel.SetDynamicResource(Label.TextColorProperty, "DarkTertiaryColor");
+        headerGrid.Children.Add(sumHeaderLabel);
+
+        var penaltyHeaderLabel = new Label
+        {
+            FontSize = 14,
+            VerticalOptions = LayoutOptions.Center,
+            HorizontalOptions = LayoutOptions.End,
+            VerticalTextAlignment = TextAlignment.Center,
+            HorizontalTextAlignment = TextAlignment.End,
+            FontAttributes = FontAttributes.Bold,
+            Text = "Пеня"
+        };
+        Grid.SetColumn(penaltyHeaderLabel, 2);
+        penaltyHeaderLabel.SetDynamicResource(Label.TextColorProperty, "DarkTertiaryColor");
+        headerGrid.Children.Add(penaltyHeaderLabel);
+
+        prepayListView.Header = headerGrid;
+        prepayListView.ItemTemplate = new DataTemplate(LoadItemTemplate);
+        contentGrid.Children.Add(prepayListView);
+
+        var bottomSeparator = new Rectangle
+        {
+            Margin = new Thickness(20, 0, 20, 10),
+            HeightRequest = 3,
+            VerticalOptions = LayoutOptions.Fill
+        };
+        Grid.SetRow(bottomSeparator, 4);
+        bottomSeparator.SetDynamicResource(Shape.FillProperty, "DarkTertiaryColor");
+        contentGrid.Children.Add(bottomSeparator);
+
+        var summaryBorder = new Border
+        {
+            Padding = new Thickness(20)
+        };
+        Grid.SetRow(summaryBorder, 5);
+        SetOnScreenSize(summaryBorder, View.MarginProperty, "20, 20, 20, 0", "20, 20, 20, 0", "20, 10, 20, 0");
+
+        var summaryLayout = new VerticalStackLayout();
+
+        sumToPayLabel = new Label
+        {
+            Text = "Сумма к оплате: ",
+            Style = (Style)Resources["DetailLabelStyle"]
+        };
+        SetOnScreenSize(sumToPayLabel, Label.FontSizeProperty, "18", "16", "14");
+        summaryLayout.Children.Add(sumToPayLabel);
+
+        commissionLabel = new Label
+        {
+            Text = "Сумма к оплате: ",
+            Style = (Style)Resources["DetailContentLabelStyle"]
+        };
+        SetOnScreenSize(commissionLabel, Label.FontSizeProperty, "10", "10", "8");
+        summaryLayout.Children.Add(commissionLabel);
+
+        summaryBorder.Content = summaryLayout;
+        contentGrid.Children.Add(summaryBorder);
+
+        var paymentMethodGroup = new InputKit.Shared.Controls.RadioButtonGroupView
+        {
+            Orientation = StackOrientation.Horizontal,
+            HorizontalOptions = LayoutOptions.Center
+        };
+        Grid.SetRow(paymentMethodGroup, 6);
+        SetOnScreenSize(paymentMethodGroup, View.MarginProperty, "0, 20, 0, 0", "0, 20, 0, 0", "0, 10, 0, 0");
+
+        var sbpLayout = new VerticalStackLayout
+        {
+            Margin = new Thickness(10)
+        };
+
+        var sbpIcon = new SimpleToolkit.Core.Icon
+        {
+            Source = ImageSource.FromFile("common_icons_icon_sbp.svg"),
+            TintColor = Colors.White
+        };
+        SetOnScreenSize(sbpIcon, VisualElement.HeightRequestProperty, "30", "28", "26");
+        SetOnScreenSize(sbpIcon, VisualElement.WidthRequestProperty, "30", "28", "26");
+        sbpLayout.Children.Add(sbpIcon);
+
+        sbpRadioButton = new InputKit.Shared.Controls.RadioButton
+        {
+            Text = "СБП",
+            Margin = new Thickness(0, 10, 0, 0)
+        };
+        SetOnScreenSize(sbpRadioButton, InputKit.Shared.Controls.RadioButton.TextFontSizeProperty, "12", "11", "10");
+        sbpRadioButton.SetDynamicResource(InputKit.Shared.Controls.RadioButton.ColorProperty, "PrimaryColor");
+        sbpRadioButton.SetDynamicResource(InputKit.Shared.Controls.RadioButton.CircleColorProperty, "PrimaryColor");
+        sbpRadioButton.SetDynamicResource(InputKit.Shared.Controls.RadioButton.TextColorProperty, "TertiaryColor");
+        sbpRadioButton.Checked += SbpRadioButtonChecked;
+        sbpLayout.Children.Add(sbpRadioButton);
+        paymentMethodGroup.Children.Add(sbpLayout);
+
+        var cardLayout = new VerticalStackLayout
+        {
+            Margin = new Thickness(10)
+        };
+
+        var cardIcon = new SimpleToolkit.Core.Icon
+        {
+            Source = ImageSource.FromFile("common_icons_icon_paymentcard.svg"),
+            TintColor = Colors.White
+        };
+        SetOnScreenSize(cardIcon, VisualElement.HeightRequestProperty, "30", "28", "26");
+        SetOnScreenSize(cardIcon, VisualElement.WidthRequestProperty, "30", "28", "26");
+        cardLayout.Children.Add(cardIcon);
+
+        cardRadioButton = new InputKit.Shared.Controls.RadioButton
+        {
+            Text = "Банковской картой",
+            WidthRequest = 105,
+            Margin = new Thickness(0, 10, 0, 0)
+        };
+        SetOnScreenSize(cardRadioButton, InputKit.Shared.Controls.RadioButton.TextFontSizeProperty, "12", "11", "10");
+        cardRadioButton.SetDynamicResource(InputKit.Shared.Controls.RadioButton.ColorProperty, "PrimaryColor");
+        cardRadioButton.SetDynamicResource(InputKit.Shared.Controls.RadioButton.CircleColorProperty, "PrimaryColor");
+        cardRadioButton.SetDynamicResource(InputKit.Shared.Controls.RadioButton.TextColorProperty, "TertiaryColor");
+        cardRadioButton.Checked += CardRadioButtonChecked;
+        cardLayout.Children.Add(cardRadioButton);
+        paymentMethodGroup.Children.Add(cardLayout);
+
+        contentGrid.Children.Add(paymentMethodGroup);
+
+        var paymentButtonBorder = new Border
+        {
+            Style = (Style)FindStaticResource("RectButtonBorderStyle"),
+            VerticalOptions = LayoutOptions.Start
+        };
+        Grid.SetRow(paymentButtonBorder, 7);
+        SetOnScreenSize(paymentButtonBorder, View.MarginProperty, "20, 20, 20, 0", "20, 20, 20, 20", "20, 20, 20, 0");
+
+        var paymentButton = new SimpleToolkit.Core.ContentButton
+        {
+            Style = (Style)FindStaticResource("RectContentButtonStyle")
+        };
+        paymentButton.Clicked += PaymentButtonClicked;
+
+        var paymentButtonLayout = new HorizontalStackLayout
+        {
+            HorizontalOptions = LayoutOptions.Center,
+            Spacing = 10
+        };
+        paymentButtonLayout.Children.Add(new Label
+        {
+            Text = "Далее",
+            Style = (Style)FindStaticResource("RectButtonLabelStyle")
+        });
+        paymentButtonLayout.Children.Add(new SimpleToolkit.Core.Icon
+        {
+            Source = ImageSource.FromFile("common_icons_icon_arrowright.svg"),
+            TintColor = Colors.White,
+            HeightRequest = 20,
+            WidthRequest = 20,
+            Margin = new Thickness(0, 0, 0, -2)
+        });
+
+        paymentButton.Content = paymentButtonLayout;
+        paymentButtonBorder.Content = paymentButton;
+        contentGrid.Children.Add(paymentButtonBorder);
+
+        rootGrid.Children.Add(contentGrid);
+
+        appBar = new Grid
+        {
+            VerticalOptions = LayoutOptions.Start,
+            HorizontalOptions = LayoutOptions.End,
+            HeightRequest = appBarHeight
+        };
+        CompressedLayout.SetIsHeadless(appBar, true);
+
+        closeButtonBorder = new Border
+        {
+            Style = (Style)FindStaticResource("AppBarButtonBorderStyle"),
+            InputTransparent = false
+        };
+
+        var closeButton = new SimpleToolkit.Core.ContentButton
+        {
+            InputTransparent = false
+        };
+        closeButton.Clicked += CloseButtonClicked;
+        closeButton.Content = new SimpleToolkit.Core.Icon
+        {
+            Source = ImageSource.FromFile("common_icons_icon_close.png"),
+            Style = (Style)FindStaticResource("AppBarButtonIconStyle")
+        };
+
+        closeButtonBorder.Content = closeButton;
+        appBar.Children.Add(closeButtonBorder);
+        rootGrid.Children.Add(appBar);
+
+        Content = rootGrid;
+    }
+
+    private object FindStaticResource(string key)
+    {
+        if (Resources.TryGetValue(key, out var value))
+        {
+            return value;
+        }
+
+        return Application.Current!.Resources[key];
+    }
+
+    private static void SetOnScreenSize(BindableObject target, BindableProperty property, string defaultValue, string mediumValue, string smallValue)
+    {
+        var extension = new OnScreenSizeExtension
+        {
+            Default = defaultValue,
+            Medium = mediumValue,
+            Small = smallValue
+        };
+
+        var serviceProvider = new Microsoft.Maui.Controls.Xaml.Internals.XamlServiceProvider();
+        serviceProvider.Add(typeof(Microsoft.Maui.Controls.Xaml.IProvideValueTarget),
+            new Microsoft.Maui.Controls.Xaml.Internals.SimpleValueTargetProvider(
+                new object[] { target },
+                property,
+                new Microsoft.Maui.Controls.Internals.INameScope[]
+                {
+                    new Microsoft.Maui.Controls.Internals.NameScope(),
+                    new Microsoft.Maui.Controls.Internals.NameScope()
+                },
+                false));
+
+        target.SetValue(property, ((Microsoft.Maui.Controls.Xaml.IMarkupExtension<object>)extension).ProvideValue(serviceProvider));
+    }
+
+    private void CloseButtonClicked(object? sender, EventArgs e)
+    {
+        Navigation.PopModalAsync();
+    }
+
+    private async void PaymentButtonClicked(object? sender, EventArgs e)
+    {
+        var dictionaries = Preferences.GetDictionaryPreferenceByKey(DbConstants.UserData)
+            ?? new Dictionary<string, string?>();
+
+		var annotations = $"Предоплата СБП. Плательщик: {dictionaries.GetValueOrDefault("FIO")} .Плательщик: {dictionaries.GetValueOrDefault("FIO")};\n{_viewModel.SelectedPeriodString}";
+		var json = $"{{" +
+            $"\"amount\": {_viewModel.TotalSum}," +
+            $"\"id_dog\": \"{JsonEncodedText.Encode(dictionaries.GetValueOrDefault("ID_DOG") ?? string.Empty)}\"," +
+            $"\"id_service\": \"{JsonEncodedText.Encode(Convert.ToString(_viewModel.ServiceId) ?? string.Empty)}\"," +
+            $"\"phone\": \"{JsonEncodedText.Encode(dictionaries.GetValueOrDefault("PHONE") ?? string.Empty)}\"," +
+            $"\"annotation\":\"{JsonEncodedText.Encode(annotations)}\"}}\n";
+
+        if (Connectivity.NetworkAccess == NetworkAccess.Internet)
+        {
+            await _viewModel.SendPay(json, _cancellationTokenSource.Token);
+        }
+    }
+
+	private void SbpRadioButtonChecked(object? sender, EventArgs e)
+	{
+
+	}
+
+	private void CardRadioButtonChecked(object? sender, EventArgs e)
+	{
+
+	}
+}
