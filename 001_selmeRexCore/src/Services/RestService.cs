@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net;
 using System.Text;
-using MauiSettings;
 using Microsoft.Maui.Networking;
 using Newtonsoft.Json;
 using selmeRex.Core.Helpers;
@@ -306,7 +305,7 @@ namespace selmeRex.Core.Services
             Encoding.UTF8,
             "application/json");
 
-            string url = "https://www.housing-portal.example/portal5/app_hint.php";
+            string url = Constants.ApiServiceURL + "app_hint.php";
             using var httpClient = new HttpClient();
             // The rest of this method may run on a pool thread; nothing after this touches UI
             // state.
@@ -340,7 +339,7 @@ namespace selmeRex.Core.Services
             Encoding.UTF8,
             "application/json");
 
-            string url = "https://www.housing-portal.example/portal5/app_hint.php";
+            string url = Constants.ApiServiceURL + "app_hint.php";
             using var httpClient = new HttpClient();
             using var response = await httpClient.PostAsync(url, httpContent)
                 .ConfigureAwait(continueOnCapturedContext: false);

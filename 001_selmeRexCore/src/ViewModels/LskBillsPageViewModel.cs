@@ -1,5 +1,5 @@
 using System.Collections.ObjectModel;
-using selmeRex.Core.Helpers.Exchange.Data;
+using selmeRex.Core.Helpers;
 using selmeRex.Core.Interfaces.Services;
 using selmeRex.Core.Interfaces.ViewModels;
 using selmeRex.Core.Models;
@@ -95,8 +95,8 @@ namespace selmeRex.Core.ViewModels
 
                 Microsoft.Maui.Controls.Device.BeginInvokeOnMainThread(() =>
                 {
-                    DebtsDataGridView.CollapseAllGroups(true);
-                    CountsDataGridView.CollapseAllGroups(true);
+                    Exchange.Data.DebtsDataGridView.CollapseAllGroups(true);
+                    Exchange.Data.CountsDataGridView.CollapseAllGroups(true);
                 });
             });  
         }

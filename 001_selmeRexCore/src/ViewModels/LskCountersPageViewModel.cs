@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using selmeRex.Core.Extensions;
 using selmeRex.Core.Interfaces.Services;
 using selmeRex.Core.Interfaces.ViewModels;
 using selmeRex.Core.Models;

@@ -1,5 +1,5 @@
 using selmeRex.Core.Exceptions;
-using selmeRex.Core.Helpers.Exchange.Data;
+using selmeRex.Core.Helpers;
 using selmeRex.Core.Interfaces.Repositories;
 using selmeRex.Core.Interfaces.Services;
 using selmeRex.Core.Interfaces.ViewModels;
@@ -106,7 +106,7 @@ public class LskPaysHistoryPageViewModel : BasePageViewModel, ILskPaysHistoryPag
                     PaysHistoryCurrentState = "Success";
 				}
 
-                Device.BeginInvokeOnMainThread(() => PaysHistoryDataGridView.CollapseAllGroups(true));
+                Device.BeginInvokeOnMainThread(() => Exchange.Data.PaysHistoryDataGridView.CollapseAllGroups(true));
             }
             catch (InternetConnectionException) { }
         });

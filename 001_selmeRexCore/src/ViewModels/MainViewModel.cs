@@ -4,7 +4,6 @@ using selmeRex.Core.Interfaces.ViewModels;
 using selmeRex.Core.Models;
 using selmeRex.Core.Particle;
 using selmeRex.Core.Particle.Commands;
-using selmeRex.Core.Resources.Styles;
 using selmeRex.Core.SettingsStorage;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;

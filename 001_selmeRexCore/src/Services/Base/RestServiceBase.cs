@@ -1,6 +1,5 @@
 using System.Net.Http.Headers;
 using System.Text;
-using MauiSettings;
 using Microsoft.Maui.Networking;
 using Newtonsoft.Json;
 using selmeRex.Core.Exceptions;
