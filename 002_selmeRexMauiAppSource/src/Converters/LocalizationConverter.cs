@@ -1,5 +1,5 @@
 using System.Globalization;
-using selmeRex.Core.Localization;
+using static selmeRex.Core.Localization;
 
 namespace selmeRex.Maui.AppSource.Converters
 {

@@ -63,7 +63,7 @@ namespace selmeRex.Maui.AppSource.Repositories
 
         private IllustrationConditionType GetIllustrationType()
         {
-            IllustrationConditionType result = IllustrationConditionType.lightCloudySunny; // Резервные данные (что то пошло не так)
+            IllustrationConditionType result = IllustrationConditionType.SpringDay; // Резервные данные (что то пошло не так)
             // Months are grouped three per season: Mar–May, Jun–Aug, Sep–Nov, Dec–Feb. Every month
             // from 1 to 12 has a case.
             switch (DateTime.Now.Month)
@@ -72,26 +72,26 @@ namespace selmeRex.Maui.AppSource.Repositories
                 case 4:
                 case 5:
                     // Hours 6 to 18 inclusive count as day, so 18:59 is day and 19:00 is night.
-                    if ((DateTime.Now.Hour >= 6) && (DateTime.Now.Hour <= 18)) result = IllustrationConditionType.lightCloudySunny;
-                    else result = IllustrationConditionType.lightCloudyNight;
+                    if ((DateTime.Now.Hour >= 6) && (DateTime.Now.Hour <= 18)) result = IllustrationConditionType.SpringDay;
+                    else result = IllustrationConditionType.SpringNight;
                     break;
                 case 6:
                 case 7:
                 case 8:
-                    if ((DateTime.Now.Hour >= 6) && (DateTime.Now.Hour <= 18)) result = IllustrationConditionType.summerSunny;
-                    else result = IllustrationConditionType.summerNight;
+                    if ((DateTime.Now.Hour >= 6) && (DateTime.Now.Hour <= 18)) result = IllustrationConditionType.SummerDay;
+                    else result = IllustrationConditionType.SummerNight;
                     break;
                 case 9:
                 case 10:
                 case 11:
-                    if ((DateTime.Now.Hour >= 6) && (DateTime.Now.Hour <= 18)) result = IllustrationConditionType.autumnCloudySun;
-                    else result = IllustrationConditionType.autumnCloudy;
+                    if ((DateTime.Now.Hour >= 6) && (DateTime.Now.Hour <= 18)) result = IllustrationConditionType.AutumnDay;
+                    else result = IllustrationConditionType.AutumnNight;
                     break;
                 case 12:
                 case 1:
                 case 2:
-                    if ((DateTime.Now.Hour >= 6) && (DateTime.Now.Hour <= 18)) result = IllustrationConditionType.winterCloudySunny;
-                    else result = IllustrationConditionType.winterSnowyNigt;
+                    if ((DateTime.Now.Hour >= 6) && (DateTime.Now.Hour <= 18)) result = IllustrationConditionType.WinterDay;
+                    else result = IllustrationConditionType.WinterNight;
                     break;
             }
             return result;

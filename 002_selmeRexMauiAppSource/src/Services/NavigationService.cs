@@ -13,12 +13,12 @@ namespace selmeRex.Maui.AppSource.Services
         /// </summary>
         private IList<PageType> rootPages = new List<PageType>()
         {
-            PageType.LoginPage,
-            PageType.RegisterPage,
-            PageType.IndicationsPage,
+            PageType.MainMenuPage,
+            PageType.LskBillsPage,
+            PageType.LskCountersPage,
             PageType.PaymentPage,
-            PageType.DetailedPaymentPage,
-            PageType.PolicyPage
+            PageType.LskPaysHistoryPage,
+            PageType.LskAboutUKPage
         };
 
         public NavigationService()

@@ -86,13 +86,13 @@ namespace selmeRex.Maui.AppSource.ViewModels
                     if (SignResult.Code == "-1")
                     {
                         AiForms.Dialogs.Loading.Instance.Hide();
-                        ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Неверный логин или пароль!", ActionPopupMessageType.Fail);
+                        ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Неверный логин или пароль!", ActionPopupMessageType.Error);
                         return;
                     }
                     if (SignResult.Code == null)
                     {
                         AiForms.Dialogs.Loading.Instance.Hide();
-                        ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Что-то не так!", ActionPopupMessageType.Fail);
+                        ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Что-то не так!", ActionPopupMessageType.Error);
                         return;
                     }
 
@@ -127,12 +127,12 @@ namespace selmeRex.Maui.AppSource.ViewModels
                 catch (InternetConnectionException)
                 {
                     AiForms.Dialogs.Loading.Instance.Hide();
-                    ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Медленное подключение к Интернету или его отсутствие. Пожалуйста, проверьте подключение к Интернету и повторите попытку.", ActionPopupMessageType.Exception);
+                    ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Медленное подключение к Интернету или его отсутствие. Пожалуйста, проверьте подключение к Интернету и повторите попытку.", ActionPopupMessageType.NoInternet);
                 }
                 catch (Exception ex)
                 {
                     AiForms.Dialogs.Loading.Instance.Hide();
-                    ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Что-то пошло не так. Если проблема не устранена, пожалуйста, свяжитесь со службой поддержки по адресу xxx@xxx с сообщением об ошибке: " + ex.Message.ToString(), ActionPopupMessageType.Fail);
+                    ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Что-то пошло не так. Если проблема не устранена, пожалуйста, свяжитесь со службой поддержки по адресу xxx@xxx с сообщением об ошибке: " + ex.Message.ToString(), ActionPopupMessageType.Error);
                 }
             });
         }
@@ -173,29 +173,29 @@ namespace selmeRex.Maui.AppSource.ViewModels
                     // In sign-up, "-1" means the account already exists.
                     if (SignResult.Code == "-1")
                     {
-                        ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Пользователь с таким логином и паролем уже существует!", ActionPopupMessageType.Fail);
+                        ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Пользователь с таким логином и паролем уже существует!", ActionPopupMessageType.Error);
                         return;
                     }
                     if (SignResult.Code == null)
                     {
-                        ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Что-то не так!", ActionPopupMessageType.Fail);
+                        ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Что-то не так!", ActionPopupMessageType.Error);
                         return;
                     }
                     // Registering does not sign the user in. On success the view switches back to
                     // the sign-in form.
-                    ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Пользователь зарегистрирован", ActionPopupMessageType.Fail);
+                    ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Пользователь зарегистрирован", ActionPopupMessageType.Error);
                     IsSignInVisible = true;
                     IsSignUpVisible = false;
                 }
                 catch (InternetConnectionException)
                 {
                     AiForms.Dialogs.Loading.Instance.Hide();
-                    ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Медленное подключение к Интернету или его отсутствие. Пожалуйста, проверьте подключение к Интернету и повторите попытку.", ActionPopupMessageType.Exception);
+                    ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Медленное подключение к Интернету или его отсутствие. Пожалуйста, проверьте подключение к Интернету и повторите попытку.", ActionPopupMessageType.NoInternet);
                 }
                 catch (Exception ex)
                 {
                     AiForms.Dialogs.Loading.Instance.Hide();
-                    ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Что-то пошло не так. Если проблема не устранена, пожалуйста, свяжитесь со службой поддержки по адресу xxx@xxx с сообщением об ошибке: " + ex.Message.ToString(), ActionPopupMessageType.Fail);
+                    ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Что-то пошло не так. Если проблема не устранена, пожалуйста, свяжитесь со службой поддержки по адресу xxx@xxx с сообщением об ошибке: " + ex.Message.ToString(), ActionPopupMessageType.Error);
                 }
             });   
         }

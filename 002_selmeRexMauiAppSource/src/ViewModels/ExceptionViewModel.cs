@@ -27,7 +27,7 @@ namespace selmeRex.Maui.AppSource.ViewModels
                         ErrorImage = "common_icons_icon_error.svg";
                         break;
                     }
-                case ExceptionMode.Exception_NoInternet:
+                case ExceptionMode.InternetConnectionException:
                     {
                         IsErrorState = true;
                         ErrorMessage = "Медленное подключение к Интернету или его отсутствие." + Environment.NewLine + "Пожалуйста, проверьте подключение к Интернету и повторите попытку.";

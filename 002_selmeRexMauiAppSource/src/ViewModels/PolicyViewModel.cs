@@ -14,10 +14,10 @@ namespace selmeRex.Maui.AppSource.ViewModels
             // Any other mode leaves Url null.
             switch (policyMode)
             {
-                case PolicyMode.Policy:
+                case PolicyMode.PrivacyPolicy:
                     Url = "https://www.utility-portal.example/info/org/politics.htm";
                     break;
-                case PolicyMode.Agreement:
+                case PolicyMode.ContractOffer:
                     Url = "https://www.utility-portal.example/info/org/agreement.htm";
                     break;
             }

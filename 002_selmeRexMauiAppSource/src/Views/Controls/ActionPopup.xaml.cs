@@ -17,7 +17,7 @@ public partial class ActionPopup : Popup
 
         switch (messageType)
         {
-            case ActionPopupMessageType.Info:
+            case ActionPopupMessageType.Information:
                 Icon = "common_icons_icon_info.png";
                 break;
             case ActionPopupMessageType.Warning:

@@ -61,7 +61,7 @@ public partial class AuthPage : ContentPage
     {
         // Every month from 1 to 12 falls into one branch, so this starting value is always
         // replaced.
-        IllustrationConditionType illustrationType = IllustrationConditionType.All_Borders;
+        IllustrationConditionType illustrationType = IllustrationConditionType.SpringDay;
 
         // Если весна
         if (DateTime.Now.Month == 3 || DateTime.Now.Month == 4 || DateTime.Now.Month == 5)
@@ -70,11 +70,11 @@ public partial class AuthPage : ContentPage
             if (DateTime.Now.Hour >= 6 && DateTime.Now.Hour <= 18)
             {
                 // Hour 18 passes the check, so daytime runs from 6:00 to 18:59.
-                illustrationType = IllustrationConditionType.All_Borders;
+                illustrationType = IllustrationConditionType.SpringDay;
             }
             else // с 18:00 до 6:00
             {
-                illustrationType = IllustrationConditionType.Spring;
+                illustrationType = IllustrationConditionType.SpringNight;
             }
         }
         // Если лето
@@ -83,11 +83,11 @@ public partial class AuthPage : ContentPage
             // с 6:00 до 18:00
             if (DateTime.Now.Hour >= 6 && DateTime.Now.Hour <= 18)
             {
-                illustrationType = IllustrationConditionType.Normal;
+                illustrationType = IllustrationConditionType.SummerDay;
             }
             else // с 18:00 до 6:00
             {
-                illustrationType = IllustrationConditionType.Summer;
+                illustrationType = IllustrationConditionType.SummerNight;
             }
         }
         // Если осень
@@ -96,11 +96,11 @@ public partial class AuthPage : ContentPage
             // с 6:00 до 18:00
             if (DateTime.Now.Hour >= 6 && DateTime.Now.Hour <= 18)
             {
-                illustrationType = IllustrationConditionType.All_Borders_Mirrored;
+                illustrationType = IllustrationConditionType.AutumnDay;
             }
             else // с 18:00 до 6:00
             {
-                illustrationType = IllustrationConditionType.Fall;
+                illustrationType = IllustrationConditionType.AutumnNight;
             }
         }
         // Если зима
@@ -109,11 +109,11 @@ public partial class AuthPage : ContentPage
             // с 6:00 до 18:00
             if (DateTime.Now.Hour >= 6 && DateTime.Now.Hour <= 18)
             {
-                illustrationType = IllustrationConditionType.Little_Borders_Mirrored;
+                illustrationType = IllustrationConditionType.WinterDay;
             }
             else // с 18:00 до 6:00
             {
-                illustrationType = IllustrationConditionType.Winter;
+                illustrationType = IllustrationConditionType.WinterNight;
             }
         }
 

@@ -1,4 +1,6 @@
 using CommunityToolkit.Mvvm.Messaging;
+using selmeRex.Core.Helpers;
+using selmeRex.Core.Interfaces.Services;
 using selmeRex.Core.Interfaces.ViewModels;
 using selmeRex.Core.Models;
 using selmeRex.Maui.AppSource.Views.Messages;
@@ -7,6 +9,19 @@ namespace selmeRex.Maui.AppSource.Views.Pages;
 
 public partial class LskBillsPage : BaseContentPage
 {
+    public LskBillsPage(INavigationService navigationService, ILskBillsPageViewModel viewModel) : base(navigationService)
+    {
+        InitializeComponent();
+        BindingContext = viewModel;
+
+        // Привязываем датагриды долгов и начислений, которые сворачивает модель представления
+        Exchange.Data.DebtsDataGridView = debtsGrid;
+        Exchange.Data.CountsDataGridView = countsGrid;
+
+        WeakReferenceMessenger.Default.Register<LskBillsPage, RefreshLskCounsRequestMessage>(this,
+            (page, message) => message.Reply(new Command(() => page.Switcher.SelectedIndex = message.SelectedIndex)));
+    }
+
     #region Events
 	protected override void ViewModelChanged()
 	{
@@ -40,5 +55,37 @@ public partial class LskBillsPage : BaseContentPage
         await Task.Delay(170);
         ((System.Windows.Input.ICommand)WeakReferenceMessenger.Default.Send(new RefreshLskCounsRequestMessage(TabHost.SelectedIndex)))?
         .Execute(null);
+    }
+
+    private DataTemplate LoadDataTemplate()
+    {
+        return new DataTemplate(() =>
+        {
+            var label = new Label();
+            label.SetBinding(Label.TextProperty,
+                new Binding("GroupText", converter: FindConverter("PeriodCodeConverter")));
+            // "." binds the header's whole binding context, so the font-size converter sees the
+            // entire group, not just GroupText.
+            label.SetBinding(Label.FontSizeProperty,
+                new Binding(".", converter: FindConverter("GroupHeaderFontSizeConverter")));
+            return label;
+        });
+    }
+
+    /// <summary>
+    /// Page resources win over application resources with the same key. Returns null when neither
+    /// holds an IValueConverter, and the binding then passes the raw value.
+    /// </summary>
+    private IValueConverter? FindConverter(string key)
+    {
+        if (Resources.TryGetValue(key, out var value) && value is IValueConverter pageConverter)
+            return pageConverter;
+
+        if (Application.Current != null
+            && Application.Current.Resources.TryGetValue(key, out var appValue)
+            && appValue is IValueConverter appConverter)
+            return appConverter;
+
+        return null;
     }
 }

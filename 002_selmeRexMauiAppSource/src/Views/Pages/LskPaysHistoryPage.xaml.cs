@@ -1,4 +1,4 @@
-using selmeRex.Core.Helpers.Exchange;
+using static selmeRex.Core.Helpers.Exchange;
 namespace selmeRex.Maui.AppSource.Views.Pages;
 
 public partial class LskPaysHistoryPage : 

@@ -3,7 +3,6 @@ using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.Messaging;
 using selmeRex.Core.Interfaces.Services;
 using selmeRex.Core.Interfaces.ViewModels;
-using selmeRex.Core.Messages;
 using selmeRex.Core.SettingsStorage;
 using selmeRex.Core.ViewModels.Parameters;
 using selmeRex.Maui.AppSource.Views.Controls;
@@ -176,7 +175,7 @@ public partial class MainMenuPage : BaseContentPage
 
         MauiSettingsGeneric<SettingsApp>.SaveSettings();
 
-        navigationService.GoTo(PageType.LskPage, new LskPageParameters(carousel.CurrentLsk.AddressId));
+        navigationService.GoTo(PageType.LskBillsPage, new LskPageParameters(carousel.CurrentLsk.AddressId));
     }
 
     /// <summary>

@@ -1,3 +1,7 @@
+using selmeRex.Maui.AppSource.Converters;
+using CommunityToolkit.Maui.Layouts;
+using SimpleToolkit.Core;
+using Microsoft.Maui.Controls.Shapes;
 using System.Collections.ObjectModel;
 using System.Text.RegularExpressions;
 using selmeRex.Core.Interfaces.Services;
@@ -7,8 +11,271 @@ using selmeRex.Maui.AppSource.ViewModels;
 
 namespace selmeRex.Maui.AppSource.Views.Pages;
 
+[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class PaymentPage : BaseContentPage
 {
+    private Grid rootGrid;
+    private Entry PayDebtSumEntry;
+    private Grid appBar;
+    private Border menuButtonBorder;
+
+    private static T AppResource<T>(string key) => (T)Application.Current!.Resources[key];
+
+    private void InitializeContent()
+    {
+        Title = "PaymentPage";
+        Background = AppResource<Brush>("DarkSecondaryBrush");
+        BindingContext = new PaymentPageViewModel();
+
+        var detailLabelStyle = new Style(typeof(Label));
+        detailLabelStyle.Setters.Add(new Setter { Property = Label.TextTransformProperty, Value = TextTransform.Uppercase });
+        detailLabelStyle.Setters.Add(new Setter { Property = Label.FontFamilyProperty, Value = "TenorSans" });
+        detailLabelStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = 12d });
+        detailLabelStyle.Setters.Add(new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Center });
+        detailLabelStyle.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = AppResource<object>("DarkTertiaryColor") });
+        Resources.Add("DetailLabelStyle", detailLabelStyle);
+
+        var detailContentLabelStyle = new Style(typeof(Label));
+        detailContentLabelStyle.Setters.Add(new Setter { Property = Label.FontFamilyProperty, Value = "RalewayRegular" });
+        detailContentLabelStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = 12d });
+        detailContentLabelStyle.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = AppResource<object>("TertiaryColor") });
+        Resources.Add("DetailContentLabelStyle", detailContentLabelStyle);
+
+        Resources.Add("PeriodCodeToPeriodStringConverter", new PeriodCodeToPeriodStringConverter());
+        Resources.Add("PeriodStringToKeyConverter", new PeriodStringToKeyConverter());
+        Resources.Add("ExternalPeriodCodeToStringConverter", new ExternalPeriodCodeToStringConverter());
+        Resources.Add("SumToSumFineConverter", new SumToSumFineConverter());
+        Resources.Add("PeriodToUkConverter", new PeriodToUkConverter());
+        Resources.Add("PeriodToDogovorConverter", new PeriodToDogovorConverter());
+
+        double appBarHeight = AppResource<double>("AppBarHeight");
+
+        rootGrid = new Grid
+        {
+            StyleId = "rootGrid",
+            RowDefinitions =
+            {
+                new RowDefinition(GridLength.Star),
+                new RowDefinition(GridLength.Auto),
+                new RowDefinition(GridLength.Auto)
+            }
+        };
+
+        var stateGrid = new Grid
+        {
+            VerticalOptions = LayoutOptions.Start,
+            RowDefinitions =
+            {
+                new RowDefinition(GridLength.Star),
+                new RowDefinition(new GridLength(60))
+            }
+        };
+        stateGrid.SetBinding(StateContainer.CurrentStateProperty, "PaymentCurrentState");
+
+        // Loading state
+        var loadingLayout = new StackLayout
+        {
+            HorizontalOptions = LayoutOptions.CenterAndExpand,
+            VerticalOptions = LayoutOptions.Center,
+            Spacing = 10,
+            Padding = new Thickness(0),
+            BackgroundColor = Colors.Transparent,
+            Margin = new Thickness(0, appBarHeight, 0, 0)
+        };
+        loadingLayout.SetValue(StateView.StateKeyProperty, "Loading");
+
+        var loadingIndicator = new ActivityIndicator
+        {
+            HeightRequest = 25,
+            WidthRequest = 25,
+            HorizontalOptions = LayoutOptions.CenterAndExpand,
+            VerticalOptions = LayoutOptions.CenterAndExpand,
+            IsRunning = true
+        };
+        loadingIndicator.SetDynamicResource(ActivityIndicator.ColorProperty, "PrimaryColor");
+        loadingLayout.Children.Add(loadingIndicator);
+
+        var loadingLabel = new Label
+        {
+            HorizontalOptions = LayoutOptions.CenterAndExpand,
+            HorizontalTextAlignment = TextAlignment.Center,
+            Text = "Loading..."
+        };
+        loadingLabel.SetDynamicResource(Label.TextColorProperty, "PrimaryColor");
+        loadingLayout.Children.Add(loadingLabel);
+
+        StateContainer.GetStateViews(stateGrid).Add(loadingLayout);
+
+        // Success state
+        var successGrid = new Grid
+        {
+            RowDefinitions =
+            {
+                new RowDefinition(GridLength.Star),
+                new RowDefinition(GridLength.Auto)
+            }
+        };
+        Grid.SetRow(successGrid, 0);
+        successGrid.SetValue(StateView.StateKeyProperty, "Success");
+
+        var payDebtCollectionView = new CollectionView
+        {
+            SelectionMode = SelectionMode.None,
+            Margin = new Thickness(10, appBarHeight, 10, 0),
+            ItemsLayout = new GridItemsLayout(ItemsLayoutOrientation.Vertical)
+            {
+                HorizontalItemSpacing = 10,
+                Span = 1,
+                VerticalItemSpacing = 0
+            },
+            ItemTemplate = new DataTemplate(CreatePayDebtItemView)
+        };
+        Grid.SetRow(payDebtCollectionView, 0);
+        payDebtCollectionView.SetBinding(ItemsView.ItemsSourceProperty, "PayDebtModelsGrouped");
+        successGrid.Children.Add(payDebtCollectionView);
+
+        StateContainer.GetStateViews(stateGrid).Add(successGrid);
+
+        // Empty state
+        var emptyLayout = new StackLayout
+        {
+            HorizontalOptions = LayoutOptions.CenterAndExpand,
+            VerticalOptions = LayoutOptions.StartAndExpand,
+            Spacing = 10,
+            Padding = new Thickness(0)
+        };
+        emptyLayout.SetDynamicResource(VisualElement.BackgroundColorProperty, "Black");
+        emptyLayout.SetValue(StateView.StateKeyProperty, "Empty");
+
+        var emptyLabel = new Label
+        {
+            HorizontalOptions = LayoutOptions.CenterAndExpand,
+            VerticalOptions = LayoutOptions.CenterAndExpand,
+            Text = "Empty"
+        };
+        emptyLabel.SetDynamicResource(Label.TextColorProperty, "PrimaryColor");
+        emptyLayout.Children.Add(emptyLabel);
+
+        StateContainer.GetStateViews(stateGrid).Add(emptyLayout);
+
+        rootGrid.Children.Add(stateGrid);
+
+        // Sum input
+        var sumLayout = new VerticalStackLayout
+        {
+            VerticalOptions = LayoutOptions.End
+        };
+        Grid.SetRow(sumLayout, 1);
+
+        var sumRow = new HorizontalStackLayout
+        {
+            HorizontalOptions = LayoutOptions.End,
+            Margin = new Thickness(0, 20, 20, 0)
+        };
+
+        sumRow.Children.Add(new Label
+        {
+            Style = detailLabelStyle,
+            Text = "Я хочу оплатить(₽): "
+        });
+
+        var sumBorder = new Border
+        {
+            HeightRequest = 40,
+            WidthRequest = 100,
+            Background = Brush.Transparent,
+            StrokeThickness = 2,
+            StrokeShape = new RoundRectangle { CornerRadius = new CornerRadius(6) }
+        };
+        sumBorder.SetDynamicResource(Border.StrokeProperty, "PrimaryColor");
+
+        PayDebtSumEntry = new Entry
+        {
+            StyleId = "PayDebtSumEntry",
+            Margin = new Thickness(5, 0, 0, 0),
+            Keyboard = Keyboard.Numeric,
+            Text = "0.00"
+        };
+        PayDebtSumEntry.SetDynamicResource(Entry.TextColorProperty, "TertiaryColor");
+        sumBorder.Content = PayDebtSumEntry;
+
+        sumRow.Children.Add(sumBorder);
+        sumLayout.Children.Add(sumRow);
+        rootGrid.Children.Add(sumLayout);
+
+        // Next button
+        var nextButtonBorder = new Border
+        {
+            Style = AppResource<Style>("RectButtonBorderStyle"),
+            Margin = new Thickness(20, 20, 20, 0),
+            VerticalOptions = LayoutOptions.Start
+        };
+        Grid.SetRow(nextButtonBorder, 2);
+
+        var nextButton = new ContentButton
+        {
+            Style = AppResource<Style>("RectContentButtonStyle")
+        };
+        nextButton.Clicked += PrepayTapped;
+
+        var nextButtonContent = new HorizontalStackLayout
+        {
+            HorizontalOptions = LayoutOptions.Center,
+            Spacing = 10
+        };
+        nextButtonContent.Children.Add(new Label
+        {
+            Text = "Далее",
+            Style = AppResource<Style>("RectButtonLabelStyle")
+        });
+        nextButtonContent.Children.Add(new Icon
+        {
+            Source = ImageSource.FromFile("common_icons_icon_arrowright.svg"),
+            TintColor = Colors.White,
+            HeightRequest = 20,
+            WidthRequest = 20,
+            Margin = new Thickness(0, 0, 0, -2)
+        });
+
+        nextButton.Content = nextButtonContent;
+        nextButtonBorder.Content = nextButton;
+        rootGrid.Children.Add(nextButtonBorder);
+
+        // App bar
+        appBar = new Grid
+        {
+            StyleId = "appBar",
+            VerticalOptions = LayoutOptions.Start,
+            HeightRequest = appBarHeight
+        };
+        CompressedLayout.SetIsHeadless(appBar, true);
+
+        menuButtonBorder = new Border
+        {
+            StyleId = "menuButtonBorder",
+            Style = AppResource<Style>("AppBarButtonBorderStyle"),
+            InputTransparent = false
+        };
+
+        var backButton = new ContentButton
+        {
+            InputTransparent = false
+        };
+        backButton.Clicked += MenuBackButtonClicked;
+
+        backButton.Content = new Icon
+        {
+            Source = ImageSource.FromFile("common_icons_icon_back.png"),
+            Style = AppResource<Style>("AppBarButtonIconStyle")
+        };
+
+        menuButtonBorder.Content = backButton;
+        appBar.Children.Add(menuButtonBorder);
+        rootGrid.Children.Add(appBar);
+
+        Content = rootGrid;
+    }
+
     private IRestService _rest;
 
     public ObservableCollection<PayDebtModel> PayDebtModels { get; set; }
@@ -29,6 +296,7 @@ public partial class PaymentPage : BaseContentPage
         _rest = SettingsApp.App_RestService;
 
         InitializeComponent();
+        InitializeContent();
         viewModel = new PaymentPageViewModel();
     }
 
@@ -53,7 +321,7 @@ public partial class PaymentPage : BaseContentPage
 
     private void MenuBackButtonClicked(object sender, EventArgs e)
     {
-        navigationService.GoTo(PageType.MainPage, null);
+        navigationService.GoTo(PageType.MainMenuPage, null);
     }
 
     private void PayDebtCheckedChanged(object sender, CheckedChangedEventArgs e)
@@ -143,4 +411,9 @@ public partial class PaymentPage : BaseContentPage
 
         await Navigation.PushModalAsync(new PrepayPage(PayDebtModels, sum, periods, exts));
     }
+
+    /// <summary>
+    /// Создаёт элемент списка (группа долгов с флажком) по шаблону из PaymentPage.xaml
+    /// </summary>
+    private object CreatePayDebtItemView() => ((DataTemplate)Resources["PayDebtItemTemplate"]).CreateContent();
 }

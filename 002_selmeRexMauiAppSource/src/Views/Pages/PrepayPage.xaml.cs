@@ -1,6 +1,7 @@
+using selmeRex.Core.Models;
+using System.Collections.ObjectModel;
 using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;
-using MauiSettings;
 using Microsoft.Maui.Controls.Shapes;
 using OnScreenSizeMarkup.Maui;
 using selmeRex.Maui.AppSource.Converters;
@@ -14,8 +15,11 @@ using Microsoft.Maui.Graphics.Platform;
 
 namespace selmeRex.Maui.AppSource.Views.Pages;
 
+[QueryProperty(nameof(OrgId), nameof(OrgId))]
 public partial class PrepayPage : ContentPage
 {
+    public static int OrgId { get; set; }
+
     private readonly CancellationTokenSource _cancellationTokenSource;
     private PrepayViewModel _viewModel;
 
@@ -26,6 +30,11 @@ public partial class PrepayPage : ContentPage
     private InputKit.Shared.Controls.RadioButton cardRadioButton;
     private Grid appBar;
     private Border closeButtonBorder;
+
+    public PrepayPage(ObservableCollection<PayDebtModel> payDebtModels, string sum, string[] periods, string[] exts)
+        : this(new PrepayViewModel(payDebtModels, sum, periods, exts))
+    {
+    }
 
     public PrepayPage(PrepayViewModel prepayViewModel)
     {
@@ -133,7 +142,7 @@ public partial class PrepayPage : ContentPage
             SeparatorVisibility = SeparatorVisibility.Default,
             VerticalScrollBarVisibility = ScrollBarVisibility.Never,
             IsGroupingEnabled = true,
-            GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate)
+            GroupHeaderTemplate = CreatePeriodSumTemplate()
         };
         Grid.SetRow(prepayListView, 3);
         prepayListView.SetDynamicResource(ListView.SeparatorColorProperty, "DarkTertiaryColor");
@@ -192,7 +201,7 @@ public partial class PrepayPage : ContentPage
         headerGrid.Children.Add(penaltyHeaderLabel);
 
         prepayListView.Header = headerGrid;
-        prepayListView.ItemTemplate = new DataTemplate(LoadItemTemplate);
+        prepayListView.ItemTemplate = CreateServiceSumTemplate();
         contentGrid.Children.Add(prepayListView);
 
         var bottomSeparator = new Rectangle
@@ -436,4 +445,167 @@ public partial class PrepayPage : ContentPage
 	{
 
 	}
+
+    protected override void OnNavigatedFrom(NavigatedFromEventArgs args)
+    {
+        base.OnNavigatedFrom(args);
+        // Pending edits are saved whenever the page is left, whether by going back or by
+        // navigating onward.
+        _viewModel.SaveChangesCommand.Execute(null);
+    }
+
+    private DataTemplate CreatePeriodSumTemplate() => new DataTemplate(() =>
+    {
+        var layout = new StackLayout
+        {
+            Orientation = StackOrientation.Horizontal,
+            BackgroundColor = Colors.Transparent
+        };
+
+        var periodLabel = new Label
+        {
+            VerticalTextAlignment = TextAlignment.Center,
+            Padding = new Thickness(10)
+        };
+        periodLabel.SetBinding(Label.TextProperty, new Binding("Name",
+            converter: (IValueConverter)FindResource("PeriodCodeToPeriodStringConverter")));
+        periodLabel.SetDynamicResource(Label.TextColorProperty, "DarkTertiaryColor");
+        periodLabel.FontSize = ScreenSizeFontSize(periodLabel);
+        periodLabel.FontAttributes = FontAttributes.Bold;
+        layout.Children.Add(periodLabel);
+
+        var sumLabel = new Label
+        {
+            VerticalTextAlignment = TextAlignment.Center,
+            Padding = new Thickness(10)
+        };
+        // Currency with two decimals in the current culture, so 1234.5 shows as "$1,234.50" under
+        // en-US.
+        sumLabel.SetBinding(Label.TextProperty, new Binding("Sum", stringFormat: "{0:c2}"));
+        sumLabel.SetDynamicResource(Label.TextColorProperty, "DarkTertiaryColor");
+        sumLabel.FontSize = ScreenSizeFontSize(sumLabel);
+        sumLabel.FontAttributes = FontAttributes.Bold;
+        // Pushes the sum to the right edge of the row.
+        sumLabel.HorizontalOptions = LayoutOptions.EndAndExpand;
+        layout.Children.Add(sumLabel);
+
+        return new ViewCell { View = layout };
+    });
+
+    /// <summary>
+    /// Page resources win over application resources; a key missing from both makes the application
+    /// indexer throw.
+    /// </summary>
+    private object FindResource(string key) =>
+        Resources.TryGetValue(key, out var value) ? value : Application.Current?.Resources[key];
+
+    private static double ScreenSizeFontSize(Label label)
+    {
+        // Small screens get 14 and medium 16; every other size gets 18.
+        var extension = new OnScreenSizeExtension { Default = "18", Medium = "16", Small = "14" };
+        // ValueTarget hands the extension the label and FontSizeProperty, as XAML would; the
+        // double cast relies on that target.
+        return (double)((IMarkupExtension<object>)extension).ProvideValue(new ValueTarget(label, Label.FontSizeProperty));
+    }
+
+    /// <summary>
+    /// Minimal provider for ProvideValue: it answers only IProvideValueTarget and returns null for
+    /// any other service.
+    /// </summary>
+    private sealed class ValueTarget : IServiceProvider, IProvideValueTarget
+    {
+        public ValueTarget(object targetObject, object targetProperty)
+        {
+            TargetObject = targetObject;
+            TargetProperty = targetProperty;
+        }
+
+        public object TargetObject { get; }
+        public object TargetProperty { get; }
+
+        public object GetService(Type serviceType) =>
+            serviceType == typeof(IProvideValueTarget) ? this : null;
+    }
+
+
+    #region INotifyPropertyChanged
+
+    /// <summary>
+    /// The new keyword hides the inherited event, so handlers attached through a base-class
+    /// reference, including bindings, go to the base event and never see this one.
+    /// </summary>
+    public new event System.ComponentModel.PropertyChangedEventHandler? PropertyChanged;
+
+
+    #endregion
+    #region INotifyPropertyChanging
+
+    public new event System.ComponentModel.PropertyChangingEventHandler? PropertyChanging;
+
+    #endregion
+
+    #region Templates
+
+    private static DataTemplate CreateServiceSumTemplate() => new DataTemplate(() =>
+    {
+        var grid = new Grid
+        {
+            Padding = new Thickness(20d, 10d),
+            ColumnSpacing = 15d
+        };
+        // The Auto column takes the fine's width first, and the two star columns split what
+        // remains equally.
+        grid.ColumnDefinitions = new ColumnDefinitionCollection(
+            new ColumnDefinition(GridLength.Star),
+            new ColumnDefinition(GridLength.Star),
+            new ColumnDefinition(GridLength.Auto));
+
+        var servNameLabel = new Label
+        {
+            FontSize = 10d,
+            HorizontalOptions = LayoutOptions.Start,
+            VerticalOptions = LayoutOptions.Center,
+            VerticalTextAlignment = TextAlignment.Center,
+            MaximumWidthRequest = 180d
+        };
+        // A dynamic resource keeps the colour following theme changes at runtime.
+        servNameLabel.SetDynamicResource(Label.TextColorProperty, "DarkTertiaryColor");
+        servNameLabel.SetBinding(Label.TextProperty, new Binding("ServName"));
+        // With no column set, the name sits in column 0.
+        grid.Children.Add(servNameLabel);
+
+        var summLabel = new Label
+        {
+            FontSize = 10d,
+            VerticalOptions = LayoutOptions.Center,
+            HorizontalOptions = LayoutOptions.End,
+            VerticalTextAlignment = TextAlignment.Center,
+            HorizontalTextAlignment = TextAlignment.End
+        };
+        Grid.SetColumn(summLabel, 1);
+        summLabel.SetDynamicResource(Label.TextColorProperty, "DarkTertiaryColor");
+        // "c2" formats as currency with two decimals in the current culture; under en-US, 1234.5
+        // shows as "$1,234.50".
+        summLabel.SetBinding(Label.TextProperty, new Binding("Summ", stringFormat: "{0:c2}"));
+        grid.Children.Add(summLabel);
+
+        var fineLabel = new Label
+        {
+            FontSize = 10d,
+            VerticalOptions = LayoutOptions.Center,
+            HorizontalOptions = LayoutOptions.End,
+            VerticalTextAlignment = TextAlignment.Center,
+            HorizontalTextAlignment = TextAlignment.End
+        };
+        Grid.SetColumn(fineLabel, 2);
+        fineLabel.SetDynamicResource(Label.TextColorProperty, "DarkTertiaryColor");
+        fineLabel.SetBinding(Label.TextProperty, new Binding("Fine", stringFormat: "{0:c2}"));
+        grid.Children.Add(fineLabel);
+
+        // The grid is wrapped in a ViewCell because list-style templates must produce a Cell, not
+        // a bare view.
+        return new ViewCell { View = grid };
+    });
+
+    #endregion
 }

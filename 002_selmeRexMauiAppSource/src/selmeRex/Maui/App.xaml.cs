@@ -68,12 +68,12 @@ public partial class App : Application
             }
             catch (InternetConnectionException)
             {
-                exceptionMode = ExceptionMode.NoInternet;
+                exceptionMode = ExceptionMode.InternetConnectionException;
                 startPageType = StartPageType.ExceptionPage;
             }
             catch (Exception ex)
             {
-                exceptionMode = ExceptionMode.UnknownError;
+                exceptionMode = ExceptionMode.Exception;
                 exception = ex;
                 startPageType = StartPageType.ExceptionPage;
             }
