@@ -3,6 +3,7 @@ using CommunityToolkit.Maui.Core.Platform;
 using selmeRex.Core;
 using selmeRex.Core.Models;
 using selmeRex.Maui.AppSource.ViewModels;
+using selmeRex.Maui.AppSource.Views.Controls;
 using OnScreenSizeMarkup.Maui.Helpers;
 using selmeRex.Core.SettingsStorage;
 
