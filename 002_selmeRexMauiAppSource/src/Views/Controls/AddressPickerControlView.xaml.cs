@@ -1,6 +1,6 @@
+using SettingsStorage = selmeRex.Core.SettingsStorage;
 using System;
 using System.Threading;
-using CommunityToolkit.Maui.Core.Extensions;
 using MauiPopup;
 using MauiPopup.Views;
 using Microsoft.Maui;

@@ -1,3 +1,4 @@
+using SettingsStorage = selmeRex.Core.SettingsStorage;
 using AiForms.Dialogs;
 using CommunityToolkit.Maui.Views;
 using selmeRex.Core;
