@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Converters;
 using System.Globalization;
 
 namespace selmeRex.Maui.AppSource.Converters

@@ -1,7 +1,5 @@
-using CommunityToolkit.Maui.Behaviors;
 using selmeRex.Core.Interfaces.Services;
 using selmeRex.Core.Models;
-using SimpleToolkit.SimpleShell;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

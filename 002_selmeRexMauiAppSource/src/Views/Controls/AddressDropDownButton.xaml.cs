@@ -1,5 +1,4 @@
 using selmeRex.Core.Models;
-using SimpleToolkit.Core;
 using System.Windows.Input;
 
 namespace selmeRex.Maui.AppSource.Views.Controls;

@@ -1,7 +1,5 @@
 using System.Collections.ObjectModel;
 
-using CommunityToolkit.Maui;
-using CommunityToolkit.Maui.Extensions;
 using CommunityToolkit.Maui.Views;
 
 using selmeRex.Core.Interfaces.Services;

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Views;
 using selmeRex.Core.Interfaces.Services;
 using selmeRex.Core.Models;
 using selmeRex.Core.SettingsStorage;

@@ -1,6 +1,5 @@
 using selmeRex.Core.Models;
 using selmeRex.Maui.AppSource.ViewModels;
-using SimpleToolkit.Core;
 
 namespace selmeRex.Maui.AppSource.Views.Pages;
 public partial class PolicyPage : ContentPage

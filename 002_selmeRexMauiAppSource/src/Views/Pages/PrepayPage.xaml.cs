@@ -1,13 +1,10 @@
 using selmeRex.Core.Models;
 using System.Collections.ObjectModel;
-using CommunityToolkit.Maui.Alerts;
-using CommunityToolkit.Maui.Core;
 using Microsoft.Maui.Controls.Shapes;
 using OnScreenSizeMarkup.Maui;
 using selmeRex.Maui.AppSource.Converters;
 using selmeRex.Maui.AppSource.Models;
 using selmeRex.Maui.AppSource.ViewModels;
-using SimpleToolkit.SimpleShell;
 using System.Text.Json;
 using System.Diagnostics.CodeAnalysis;
 using System.Net;
