@@ -4,9 +4,10 @@ using CommunityToolkit.Mvvm.Messaging.Messages;
 namespace selmeRex.Maui.AppSource.Views.Messages;
 
 /// <summary>
-/// Запрос команды обновления вкладок лицевого счёта для выбранного индекса вкладки
+/// Запрос команды обновления вкладок лицевого счёта для выбранного индекса вкладки;
+/// после ответа сообщение само выполняет полученную команду
 /// </summary>
-public class RefreshLskCounsRequestMessage : RequestMessage<ICommand>
+public class RefreshLskCounsRequestMessage : RequestMessage<ICommand>, ICommand
 {
     public RefreshLskCounsRequestMessage(int selectedIndex) => SelectedIndex = selectedIndex;
 
@@ -14,4 +15,10 @@ public class RefreshLskCounsRequestMessage : RequestMessage<ICommand>
     /// Индекс выбранной вкладки
     /// </summary>
     public int SelectedIndex { get; }
+
+    public event EventHandler CanExecuteChanged { add { } remove { } }
+
+    public bool CanExecute(object parameter) => Response.CanExecute(parameter);
+
+    public void Execute(object parameter) => Response.Execute(parameter);
 }

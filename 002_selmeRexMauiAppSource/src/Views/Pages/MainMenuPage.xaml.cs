@@ -171,6 +171,7 @@ public partial class MainMenuPage : BaseContentPage
         SettingsApp.Address_CurrentCity = carousel.CurrentLsk.Title;
         SettingsApp.Address_CurrentLsk = carousel.CurrentLsk.AddressLsk;
         SettingsApp.Address_CurrentFlsk = carousel.CurrentLsk.AddressId;
+        SettingsApp.Address_FlatId = carousel.CurrentLsk.AddressId;
         SettingsApp.Address_UkName = carousel.CurrentLsk.UkName;
 
         MauiSettingsGeneric<SettingsApp>.SaveSettings();
