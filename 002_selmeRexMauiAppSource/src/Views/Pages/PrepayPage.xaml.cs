@@ -435,12 +435,27 @@ public partial class PrepayPage : ContentPage
 
 	private void SbpRadioButtonChecked(object? sender, EventArgs e)
 	{
-
+		if (sbpRadioButton.IsChecked)
+			ShowCommission("1");
 	}
 
 	private void CardRadioButtonChecked(object? sender, EventArgs e)
 	{
+		if (cardRadioButton.IsChecked)
+			ShowCommission("2");
+	}
 
+	/// <summary>
+	/// Показывает итог с комиссией портала для способа оплаты ("1" - СБП, "2" - карта) и запоминает способ
+	/// </summary>
+	private void ShowCommission(string paymentType)
+	{
+		var vpayModel = selmeRex.Core.SettingsStorage.SettingsApp.App_RestService.GetVpay(_viewModel.TotalSum.ToString().Replace(",", "."), paymentType).Result;
+		sumToPayLabel.Text = string.Format("Сумма к оплате: {0:c}", _viewModel.TotalSum + Convert.ToDecimal(vpayModel.Summ, System.Globalization.CultureInfo.InvariantCulture));
+		commissionLabel.Text = vpayModel.Text == ""
+			? string.Format("В том числе вознаграждение за электронный сервис: {0:c}", vpayModel.Summ)
+			: string.Format("*{0}", vpayModel.Text);
+		_viewModel.PaymentType = paymentType;
 	}
 
     protected override void OnNavigatedFrom(NavigatedFromEventArgs args)
