@@ -103,11 +103,13 @@ namespace selmeRex.Core.ViewModels
 
             _ = Task.Run(async () =>
             {
-                InfoUK = await restService.GetUKInfo(lskParameters.lskId);
+                // Список дополняется до публикации, чтобы привязка не читала его во время изменения
+                var infoUK = await restService.GetUKInfo(lskParameters.lskId);
 
-                OrgCaption = InfoUK.Where(x => x.Label == "Обслуживающая организация").FirstOrDefault()?.Label;
-                OrgName = InfoUK.Where(x => x.Label == "Обслуживающая организация").FirstOrDefault()?.Value;
-                InfoUK.Remove(InfoUK.Where(x => x.Label == "Обслуживающая организация").FirstOrDefault());
+                OrgCaption = infoUK.Where(x => x.Label == "Обслуживающая организация").FirstOrDefault()?.Label;
+                OrgName = infoUK.Where(x => x.Label == "Обслуживающая организация").FirstOrDefault()?.Value;
+                infoUK.Remove(infoUK.Where(x => x.Label == "Обслуживающая организация").FirstOrDefault());
+                InfoUK = infoUK;
 
                 IsPhoneButtonVisible = InfoUK.Where(x => x.Label == "Телефон обсл. организации").FirstOrDefault() is not null;
                 IsEmailButtonVisible = InfoUK.Where(x => x.Label == "E-mail обсл. организации").FirstOrDefault() is not null;

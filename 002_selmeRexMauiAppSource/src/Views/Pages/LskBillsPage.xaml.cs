@@ -22,6 +22,15 @@ public partial class LskBillsPage : BaseContentPage
             (page, message) => message.Reply(new Command(() => page.Switcher.SelectedIndex = message.SelectedIndex)));
     }
 
+    protected override void OnNavigatedTo(NavigatedToEventArgs args)
+    {
+        base.OnNavigatedTo(args);
+
+        titleLabel.Text = Core.SettingsStorage.SettingsApp.Address_CurrentAddress;
+        subTitleLabel.Text = $"Л/с №{Core.SettingsStorage.SettingsApp.Address_CurrentLsk}, {Core.SettingsStorage.SettingsApp.Address_CurrentCity}";
+        ukNameLabel.Text = $"{Core.SettingsStorage.SettingsApp.Address_UkName}";
+    }
+
     #region Events
 	protected override void ViewModelChanged()
 	{
