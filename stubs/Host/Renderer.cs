@@ -36,6 +36,7 @@ public sealed class Renderer
         public List<RealizedItem> Entries = new();
         public NotifyCollectionChangedEventHandler Handler;
         public List<INotifyCollectionChanged> Subscribed = new();
+        public int ScrolledTo = -1; // the carousel position last reported by Scrolled
     }
 
     readonly ConditionalWeakTable<Element, ItemsCache> _caches = new();
@@ -309,8 +310,28 @@ public sealed class Renderer
             cache.Dirty = false;
             Rebuild(itemsView, cache);
             _changed = true;
+            cache.ScrolledTo = -1;
         }
+        if (itemsView is CarouselView carousel)
+            ShowCarouselPosition(carousel, cache);
         return cache.Entries;
+    }
+
+    // as a platform carousel does once it shows an item: the current item follows the position and Scrolled is raised
+    static void ShowCarouselPosition(CarouselView carousel, ItemsCache cache)
+    {
+        var items = carousel.ItemsSource?.Cast<object>().ToList();
+        if (items == null || carousel.Position < 0 || carousel.Position >= items.Count || cache.ScrolledTo == carousel.Position)
+            return;
+        cache.ScrolledTo = carousel.Position;
+        if (!Equals(carousel.CurrentItem, items[carousel.Position]))
+            carousel.CurrentItem = items[carousel.Position];
+        carousel.SendScrolled(new ItemsViewScrolledEventArgs
+        {
+            CenterItemIndex = carousel.Position,
+            FirstVisibleItemIndex = carousel.Position,
+            LastVisibleItemIndex = carousel.Position
+        });
     }
 
     ItemsCache NewCache(Element itemsView)
