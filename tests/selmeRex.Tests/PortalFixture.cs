@@ -21,16 +21,25 @@ public sealed class PortalFixture : IAsyncLifetime
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
         portal = PortalApp.Create(["--urls", "http://127.0.0.1:0"]);
         await portal.StartAsync();
-        Constants.ApiServiceURL = portal.Urls.First() + "/portal5/";
+        Constants.ApiServiceURL = Url = portal.Urls.First() + "/portal5/";
         SettingsApp.LoadSettings();
     }
+
+    /// <summary>
+    /// The portal stand-in's address for the REST client.
+    /// </summary>
+    public static string Url { get; private set; }
 
     public async Task DisposeAsync() => await portal.StopAsync();
 
     /// <summary>
     /// A RestService as the app builds it, with the connectivity the phone reports.
     /// </summary>
-    public static RestService Rest(NetworkAccess access = NetworkAccess.Internet) => new(new TestConnectivity { NetworkAccess = access });
+    public static RestService Rest(NetworkAccess access = NetworkAccess.Internet)
+    {
+        Constants.ApiServiceURL = Url;
+        return new(new TestConnectivity { NetworkAccess = access });
+    }
 
     /// <summary>
     /// Signs a new user up and in and keeps the auth id as the app does.

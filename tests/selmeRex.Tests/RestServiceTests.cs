@@ -57,7 +57,7 @@ public class RestServiceTests
         await PortalFixture.NewUser(rest);
         ResetToken();
 
-        var street = (await rest.GetAddress(AddressType.Street)).First(a => a.name == "ул. Ленина");
+        var street = (await rest.GetAddress(AddressType.Street)).First(a => a.name == "Ленина ул.");
         SettingsApp.Address_StreetId = street.id.ToString();
         var house = (await rest.GetAddress(AddressType.House)).First();
         SettingsApp.Address_HouseId = house.id.ToString();

@@ -24,6 +24,10 @@ namespace selmeRex.Core.Services
         /// </summary>
         private static AccessTokenModel _accessToken;
         /// <summary>
+        /// The auth id the cached token was issued for; another signed-in user needs a token of their own.
+        /// </summary>
+        private static string _accessTokenAuthId;
+        /// <summary>
         /// Kept apart from the signed-in token so payment without registration has its own token
         /// and expiry.
         /// </summary>
@@ -69,9 +73,11 @@ namespace selmeRex.Core.Services
         public async Task<AccessTokenModel> GetAccessToken()
         {            
             // Check if the access token is still valid according to our definition of valid
-            if (_accessToken is not { Expired: false })
+            // and was issued for the user signed in now
+            if (_accessToken is not { Expired: false } || _accessTokenAuthId != SettingsApp.Auth_AuthId)
             {
                 // Get a fresh access token
+                _accessTokenAuthId = SettingsApp.Auth_AuthId;
                 _accessToken = await FetchToken();
             }
             return _accessToken;
