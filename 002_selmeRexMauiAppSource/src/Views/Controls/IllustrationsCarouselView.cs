@@ -122,12 +122,16 @@ public class IllustrationsCarouselView : ContentView
     }
 
     /// <summary>
-    /// Задаёт индикатору число лицевых счетов и индекс текущего по переданной карусели.
+    /// Задаёт индикатору число лицевых счетов и индекс текущего по переданной карусели;
+    /// если число карточек уже не совпадает со списком (список изменён на месте), карточки пересоздаются.
     /// </summary>
     /// <param name="carouselView"> карусель, по которой считаются карточки </param>
     public void SetIndicatorViewCount(IllustrationsCarouselView carouselView)
     {
         var lsks = carouselView?.Lsks;
+
+        if (carouselView != null && carouselView.cardButtons.Count != (lsks?.Count ?? 0))
+            carouselView.CreateCards();
 
         indicatorView.Count = lsks?.Count ?? 0;
         indicatorView.CurrentIndex = lsks != null && carouselView.CurrentLsk != null
