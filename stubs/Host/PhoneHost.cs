@@ -131,6 +131,7 @@ public sealed class PhoneHost : IDisposable
         DispatcherProvider.SetCurrent(HostDispatcherProvider.Instance);
 
         _popups = new PopupSources();
+        _popups.CloseAll();
         _renderer = new Renderer(ReportException, _popups.OpenPopups);
         var display = Display.MainDisplayInfo;
         if (display.Density > 0)

@@ -51,6 +51,17 @@ public sealed class PopupSources
     readonly Dictionary<Element, MemberInfo> _sourceOf = new(ReferenceEqualityComparer.Instance);
     long _sequence;
 
+    /// <summary>Forgets the popups a previous app in this process left open (a new app starts with none).</summary>
+    public void CloseAll()
+    {
+        foreach (var assembly in StandIns())
+            foreach (var member in MembersOf(assembly).Popups)
+            {
+                try { ((member is PropertyInfo p ? p.GetValue(null) : ((FieldInfo)member).GetValue(null)) as IList)?.Clear(); }
+                catch { }
+            }
+    }
+
     /// <summary>The open popups, bottom to top.</summary>
     public List<Element> OpenPopups()
     {

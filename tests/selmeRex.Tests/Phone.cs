@@ -32,7 +32,13 @@ public sealed class Phone : IDisposable
         foreach (var command in commands)
         {
             Screen = Host.Run(command);
-            Assert.DoesNotContain("EXCEPTION:", Screen);
+            if (Screen.StartsWith("ERROR: no "))
+            {
+                // the app may still be switching screens after a delay of its own
+                Host.Run("wait 1500");
+                Screen = Host.Run(command);
+            }
+            Assert.False(Screen.Contains("EXCEPTION:") || Screen.StartsWith("ERROR:"), $"{command}\n{Screen}");
         }
         return Screen;
     }
