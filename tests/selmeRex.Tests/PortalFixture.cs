@@ -42,6 +42,21 @@ public sealed class PortalFixture : IAsyncLifetime
     }
 
     /// <summary>
+    /// A new user with the flats linked (flat id, password); returns the login (password "secret1").
+    /// </summary>
+    public static async Task<string> NewUserWithFlats(params (string Flat, string Password)[] flats)
+    {
+        var rest = Rest();
+        var login = await NewUser(rest);
+        foreach (var (flat, password) in flats)
+        {
+            SettingsApp.Address_FlatId = flat;
+            await rest.AddAddress(password);
+        }
+        return login;
+    }
+
+    /// <summary>
     /// Signs a new user up and in and keeps the auth id as the app does.
     /// </summary>
     public static async Task<string> NewUser(RestService rest)

@@ -18,8 +18,12 @@ public partial class LskBillsPage : BaseContentPage
         Exchange.Data.DebtsDataGridView = debtsGrid;
         Exchange.Data.CountsDataGridView = countsGrid;
 
-        WeakReferenceMessenger.Default.Register<LskBillsPage, RefreshLskCounsRequestMessage>(this,
-            (page, message) => message.Reply(new Command(() => page.Switcher.SelectedIndex = message.SelectedIndex)));
+        // Страница отвечает на свой запрос из SwitcherInit один раз
+        WeakReferenceMessenger.Default.Register<LskBillsPage, RefreshLskCounsRequestMessage>(this, (page, message) =>
+        {
+            WeakReferenceMessenger.Default.Unregister<RefreshLskCounsRequestMessage>(page);
+            message.Reply(new Command(() => page.Switcher.SelectedIndex = message.SelectedIndex));
+        });
     }
 
     protected override void OnNavigatedTo(NavigatedToEventArgs args)

@@ -1,0 +1,112 @@
+using System.Globalization;
+
+namespace selmeRex.Tests;
+
+/// <summary>
+/// J11 bills, J12 counters and readings, J13 counter details, J14 payment history, J15 the managing
+/// company, for the account opened on the main menu.
+/// </summary>
+[Collection("portal")]
+public class AccountPagesTests
+{
+    static async Task<Phone> OpenAccount(string flat, string password, string card)
+    {
+        var login = await PortalFixture.NewUserWithFlats((flat, password));
+        var phone = new Phone();
+        phone.SignIn(login, "secret1");
+        phone.Do($"tap \"{card}\"");
+        return phone;
+    }
+
+    [Fact]
+    public async Task BillsShowDebtsAndChargesGroupedByPeriodWithSums()
+    {
+        using var phone = await OpenAccount("201", "4444", "Гагарина ул., д. 5, кв. 15");
+
+        var debts = phone.Screen;
+        Assert.Contains("Л/с №20000201", debts);
+        Assert.Contains("[GroupRowView] 202404 |", debts);
+        Assert.Contains("[GroupRowView] 202402 |", debts);
+
+        var charges = phone.Do("tap Начисления");
+        Assert.Contains("Цена(Р) | Начисление(Р)", charges);
+        Assert.Contains("[Label]", phone.Do("tap \"202404\"").Split("[GroupRowView] 202404")[1]);
+    }
+
+    [Fact]
+    public async Task AnAccountWithoutDataShowsEmptyStates()
+    {
+        using var phone = await OpenAccount("103", "3333", "Ленина ул., д. 12, кв. 7");
+
+        Assert.Contains("[Label] Empty", phone.Screen);
+        Assert.Contains("[Label] Empty", phone.Do("tap Начисления"));
+        Assert.Contains("Empty", phone.Do("tap Платежи"));
+        Assert.Contains("Нет сведений об управляющей компании", phone.Do("tap \"Об УК\""));
+    }
+
+    [Fact]
+    public async Task ReadingIsChangedInThePopupSentAndReloaded()
+    {
+        using var phone = await OpenAccount("201", "4444", "Гагарина ул., д. 5, кв. 15");
+        var counter = (await PortalFixture.Rest().GetCounters("201")).Single();
+        var reading = counter.Counter.ToString("000000.000", new CultureInfo("ru-RU"));
+        phone.Do("tap Счётчики");
+
+        // an electricity meter's buttons step by 100, 10 and 1
+        Assert.Contains("+11,00", phone.Do($"tap {reading}", "tap +10", "tap +1", "tap Ок"));
+        Assert.DoesNotContain("+11,00", phone.Do("tap abordButtonBorder"));
+
+        phone.Do($"tap {reading}", "tap +10", "tap +1", "tap Ок");
+        var result = phone.Do("tap \"ПЕРЕДАТЬ ПОКАЗАНИЯ\"");
+        Assert.Contains("[Item 1] Э-901377 | 11 | Показания приняты", result);
+
+        var sent = (counter.Counter + 11).ToString("000000.000", new CultureInfo("ru-RU"));
+        Assert.Contains(sent, phone.Do("tap OK"));
+    }
+
+    [Fact]
+    public async Task RefusedReadingShowsThePortalsMessage()
+    {
+        using var phone = await OpenAccount("201", "4444", "Гагарина ул., д. 5, кв. 15");
+        var counter = (await PortalFixture.Rest().GetCounters("201")).Single();
+        var reading = counter.Counter.ToString("000000.000", new CultureInfo("ru-RU"));
+        phone.Do("tap Счётчики", $"tap {reading}", "tap -10", "tap Ок");
+
+        Assert.Contains("Показания не могут быть меньше предыдущих", phone.Do("tap \"ПЕРЕДАТЬ ПОКАЗАНИЯ\""));
+    }
+
+    [Fact]
+    public async Task TappingTheCurrentCounterOpensItsDetails()
+    {
+        using var phone = await OpenAccount("201", "4444", "Гагарина ул., д. 5, кв. 15");
+        phone.Do("tap Счётчики");
+
+        var details = phone.Do("tap meter_electro.jpg");
+
+        Assert.Contains("== CounterPage", details);
+        Assert.Contains("[Label counterNumberLabel] Э-901377", details);
+        Assert.Contains("[Label installPlaceLabel] Коридор", details);
+    }
+
+    [Fact]
+    public async Task PaymentHistoryIsGroupedByItsHeaderWithSums()
+    {
+        using var phone = await OpenAccount("201", "4444", "Гагарина ул., д. 5, кв. 15");
+
+        var history = phone.Do("tap Платежи");
+
+        Assert.Contains("Номер платежа: 200415", history);
+        Assert.Contains("Сумма: 1500,00", history);
+    }
+
+    [Fact]
+    public async Task ManagingCompanyShowsTheOrganisationAndItsDetails()
+    {
+        using var phone = await OpenAccount("201", "4444", "Гагарина ул., д. 5, кв. 15");
+
+        var about = phone.Do("tap \"Об УК\"");
+
+        Assert.Contains("[Label orgNameLabel] ООО «Управдом-Сервис»", about);
+        Assert.Contains("ТЕЛЕФОН ОБСЛ. ОРГАНИЗАЦИИ", about);
+    }
+}
