@@ -194,14 +194,15 @@ public sealed class ScreenBuilder
 
     static string OneLine(string text) => text?.Replace("\r", "").Replace('\n', '⏎').Trim();
 
-    /// <summary>The x:Name of the element, if it has one (from the name scopes of the XAML it came from).</summary>
+    /// <summary>The x:Name of the element, if it has one (from the name scopes of the XAML it came from), else its StyleId.</summary>
     public string NameOf(Element element)
     {
         if (element == null)
             return null;
         if (_names.TryGetValue(element, out var name))
             return name;
-        return null;
+        // a page built in code names its elements by StyleId
+        return string.IsNullOrEmpty(element.StyleId) || element.StyleId == element.GetType().FullName ? null : element.StyleId;
     }
 
     void ScanNames(Element element)

@@ -194,7 +194,7 @@ public partial class PaymentPage : BaseContentPage
             StyleId = "PayDebtSumEntry",
             Margin = new Thickness(5, 0, 0, 0),
             Keyboard = Keyboard.Numeric,
-            Text = "0.00"
+            Text = string.Format("{0:0.00}", 0)
         };
         PayDebtSumEntry.SetDynamicResource(Entry.TextColorProperty, "TertiaryColor");
         sumBorder.Content = PayDebtSumEntry;
@@ -307,7 +307,7 @@ public partial class PaymentPage : BaseContentPage
         viewModel.GetPayDebt();
         BindingContext = viewModel;
 
-        PayDebtSumEntry.Text = "0.00";
+        PayDebtSumEntry.Text = string.Format("{0:0.00}", 0);
         PayDebtSumEntry.Unfocus();
 
         sum = 0;
