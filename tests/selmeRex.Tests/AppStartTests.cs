@@ -6,6 +6,16 @@ namespace selmeRex.Tests;
 [Collection("portal")]
 public class AppStartTests
 {
+    /// <summary>
+    /// Signs in with "remember" on; returns the settings file the next start reads.
+    /// </summary>
+    static string RememberedSignIn(string login, string password)
+    {
+        using var phone = new Phone();
+        phone.SignIn(login, password, remember: true);
+        return phone.SettingsFile;
+    }
+
     [Fact]
     public void NewInstallShowsSignIn()
     {
@@ -18,12 +28,7 @@ public class AppStartTests
     [Fact]
     public void RememberedSignInWithAFlatStartsOnTheMainMenu()
     {
-        string settings;
-        using (var phone = new Phone())
-        {
-            phone.SignIn("79001112233", "qwerty1", remember: true);
-            settings = phone.SettingsFile;
-        }
+        var settings = RememberedSignIn("79001112233", "qwerty1");
 
         using var restarted = new Phone(settings);
 
@@ -34,27 +39,17 @@ public class AppStartTests
     [Fact]
     public void RememberedSignInWithoutAFlatStartsOnTheFirstAddressPage()
     {
-        string settings;
-        using (var phone = new Phone())
-        {
-            phone.SignIn("79004445566", "123456", remember: true);
-            settings = phone.SettingsFile;
-        }
+        var settings = RememberedSignIn("79004445566", "123456");
 
         using var restarted = new Phone(settings);
 
-        Assert.True(restarted.Screen.Contains("== FirstTimeAddAddressPage"), restarted.Screen);
+        Assert.Contains("== FirstTimeAddAddressPage", restarted.Screen);
     }
 
     [Fact]
     public void NoInternetAndPortalDownShowTheErrorPage()
     {
-        string settings;
-        using (var phone = new Phone())
-        {
-            phone.SignIn("79001112233", "qwerty1", remember: true);
-            settings = phone.SettingsFile;
-        }
+        var settings = RememberedSignIn("79001112233", "qwerty1");
 
         using (var offline = new Phone(settings, NetworkAccess.None))
         {
