@@ -125,7 +125,10 @@ public class RestServiceTests
         var link = await rest.SetMkPay(150.75m, "1", ["202403"], []);
         Assert.False(string.IsNullOrEmpty(link.payid));
         using var http = new HttpClient();
-        Assert.Contains(link.payid, await http.GetStringAsync(link.link));
+        var page = await http.GetStringAsync(link.link);
+        Assert.Contains(link.payid, page);
+        // the sum is sent with a dot whatever the phone's culture
+        Assert.Contains("150.75", page);
     }
 
     [Fact]
