@@ -73,10 +73,14 @@ public class PaymentTests
         Assert.Contains("лицевой счет 10000101", phone.Screen);
 
         Assert.Contains("Пожалуйста, введите сумму для оплаты!", phone.Do("clear sumEntry", "tap paymentBorder"));
-        var card = phone.Do("tap Закрыть", "type sumEntry 500", "tap cardRadioButton");
-        Assert.Contains($"СУММА К ОПЛАТЕ: {509m.ToString("c2", new System.Globalization.CultureInfo("ru-RU"))}", card);
+        var card = phone.Do("tap Закрыть", "type sumEntry 750,50", "tap cardRadioButton");
+        Assert.Contains($"СУММА К ОПЛАТЕ: {764.01m.ToString("c2", new System.Globalization.CultureInfo("ru-RU"))}", card);
         Assert.Contains("Комиссия за оплату банковской картой", card);
 
-        Assert.Contains("BROWSER: ", phone.Do("tap paymentBorder"));
+        var link = phone.Do("tap paymentBorder").Split('\n').Single(line => line.StartsWith("BROWSER: "))["BROWSER: ".Length..];
+        using var http = new HttpClient();
+        var payment = await http.GetStringAsync(link);
+        Assert.Contains("Сумма: 750.50 руб.", payment);
+        Assert.Contains("банковской картой", payment);
     }
 }

@@ -126,7 +126,7 @@ public partial class PaymentWithoutRegistrationPage : ContentPage
                 commissionLabel.Text = string.Format("В том числе вознаграждение за электронный сервис: {0:c}", vpayModel.Summ);
             else
                 commissionLabel.Text = string.Format("*{0}", vpayModel.Text);
-            sumToPay = Convert.ToDecimal(Convert.ToDecimal(summa));
+            sumToPay = Convert.ToDecimal(summa, System.Globalization.CultureInfo.InvariantCulture);
             result = "1";
         }
     }
@@ -145,7 +145,7 @@ public partial class PaymentWithoutRegistrationPage : ContentPage
             else
                 commissionLabel.Text = string.Format("*{0}", vpayModel.Text);
 
-            sumToPay = Convert.ToDecimal(Convert.ToDecimal(summa));
+            sumToPay = Convert.ToDecimal(summa, System.Globalization.CultureInfo.InvariantCulture);
             result = "2";
         }
     }
