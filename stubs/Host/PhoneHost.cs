@@ -339,7 +339,7 @@ public sealed class PhoneHost : IDisposable
     }
 
     public const string Help =
-        "commands: tap <name|text> | type <name|placeholder> <text> | keys <name|placeholder> <text> | clear <name|placeholder> | submit <name|placeholder> | back | show | wait <ms> | net on|off | quit\n" +
+        "commands: tap <name|text> | type <name|placeholder> <text> | keys <name|placeholder> <text> | clear <name|placeholder> | submit <name|placeholder> | swipe <name> left|right | back | show | wait <ms> | net on|off | quit\n" +
         "  quote a target that has spaces: type \"Номер телефона\" +79001234567; 'item 2' is the 2nd item of the first list";
 
     bool Execute(string command)
@@ -401,6 +401,12 @@ public sealed class PhoneHost : IDisposable
                     throw new HostCommandException("submit <name or placeholder>");
                 var entryName = Unquote(rest);
                 Ui.Invoke(() => Submit(entryName), TimeSpan.FromSeconds(15));
+                return true;
+            case "swipe":
+                var (carouselName, direction) = SplitFirst(rest);
+                if (carouselName.Length == 0 || direction.ToLowerInvariant() is not ("left" or "right"))
+                    throw new HostCommandException("swipe <name> left|right");
+                Ui.Invoke(() => Swipe(carouselName, direction.ToLowerInvariant() == "left" ? 1 : -1), TimeSpan.FromSeconds(15));
                 return true;
             case "back":
                 Ui.Invoke(Back, TimeSpan.FromSeconds(15));
@@ -778,6 +784,23 @@ public sealed class PhoneHost : IDisposable
             ((IView)_focused).IsFocused = false;
         _focused = element;
         ((IView)element).IsFocused = true;
+    }
+
+    // ---- swipe -----------------------------------------------------------------------------------------------
+
+    // a finger on a carousel: one item on (left: the next, right: the previous), nothing past either end; the platform
+    // then shows that item: Position (its bindings), CurrentItem and Scrolled with the new centre item
+    void Swipe(string target, int step)
+    {
+        var (node, source) = Find(target, _ => true, "carousel");
+        if ((source ?? node.Element) is not CarouselView carousel)
+            throw new HostCommandException($"'{target}' is not a carousel");
+        var count = carousel.ItemsSource?.Cast<object>().Count() ?? 0;
+        var position = carousel.Position + step;
+        if (position < 0 || position >= count)
+            return;
+        carousel.Position = position;
+        _renderer.Items(carousel);
     }
 
     // ---- back ------------------------------------------------------------------------------------------------
