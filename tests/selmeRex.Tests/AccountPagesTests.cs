@@ -40,6 +40,7 @@ public class AccountPagesTests
 
         Assert.Contains("[Label] Empty", phone.Screen);
         Assert.Contains("[Label] Empty", phone.Do("tap Начисления"));
+        Assert.Contains("[CarouselView carouselView] 0 items", phone.Do("tap Счётчики"));
         Assert.Contains("Empty", phone.Do("tap Платежи"));
         Assert.Contains("Нет сведений об управляющей компании", phone.Do("tap \"Об УК\""));
     }
@@ -76,16 +77,32 @@ public class AccountPagesTests
     }
 
     [Fact]
-    public async Task TappingTheCurrentCounterOpensItsDetails()
+    public async Task ReadingsOfTwoCountersAreSentAfterSwipingBetweenThem()
     {
-        using var phone = await OpenAccount("201", "4444", "Гагарина ул., д. 5, кв. 15");
+        using var phone = await OpenAccount("101", "1111", "Ленина ул., д. 10, кв. 1");
         phone.Do("tap Счётчики");
 
-        var details = phone.Do("tap meter_electro.jpg");
+        Assert.Contains("showing 2", phone.Do("swipe carouselView left"));
+        phone.Do("tap consEntry", "tap +1", "tap Ок", "swipe carouselView right", "tap consEntry", "tap +10", "tap Ок");
+        var result = phone.Do("tap \"ПЕРЕДАТЬ ПОКАЗАНИЯ\"");
 
-        Assert.Contains("== CounterPage", details);
-        Assert.Contains("[Label counterNumberLabel] Э-901377", details);
-        Assert.Contains("[Label installPlaceLabel] Коридор", details);
+        Assert.Contains("ХВ-204511 | 10 | Показания приняты", result);
+        Assert.Contains("ГВ-204512 | 1 | Показания приняты", result);
+    }
+
+    [Fact]
+    public async Task TappingTheCurrentCounterOpensItsDetailsAndTheOtherTabsKeepTheAccount()
+    {
+        using var phone = await OpenAccount("101", "1111", "Ленина ул., д. 10, кв. 1");
+        phone.Do("tap Счётчики", "swipe carouselView left");
+
+        var details = phone.Do("tap meter_hotwater.jpg");
+        Assert.Contains("[Label counterNumberLabel] ГВ-204512", details);
+        Assert.Contains("[Label installPlaceLabel] Ванная", details);
+        phone.Do("tap backButton");
+
+        Assert.Contains("Номер платежа: 100871", phone.Do("tap Платежи", "wait 1000"));
+        Assert.Contains("[Label orgNameLabel] ООО «УК Уютный дом»", phone.Do("tap \"Об УК\"", "wait 1000"));
     }
 
     [Fact]

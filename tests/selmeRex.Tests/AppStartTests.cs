@@ -37,6 +37,25 @@ public class AppStartTests
     }
 
     [Fact]
+    public void AFlatPickedButNotLinkedStillStartsOnTheMainMenu()
+    {
+        string settings;
+        using (var phone = new Phone())
+        {
+            phone.SignIn("79001112233", "qwerty1", remember: true);
+            phone.Do("tap addButtonBorder");
+            phone.PickFlat("Гагарина ул.", "д. 5", "кв. 15");
+            phone.Do("tap closeButtonBorder");
+            settings = phone.SettingsFile;
+        }
+
+        using var restarted = new Phone(settings);
+
+        Assert.Contains("== MainMenuPage", restarted.Screen);
+        Assert.Contains("Л/с №10000101", restarted.Screen);
+    }
+
+    [Fact]
     public void RememberedSignInWithoutAFlatStartsOnTheFirstAddressPage()
     {
         var settings = RememberedSignIn("79004445566", "123456");

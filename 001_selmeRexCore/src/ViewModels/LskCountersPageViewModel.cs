@@ -51,7 +51,7 @@ namespace selmeRex.Core.ViewModels
             set
             {
                 currentCounterIndex = value;
-                currentCounter = CurrentLskCounters[currentCounterIndex];
+                currentCounter = CurrentLskCounters.ElementAtOrDefault(currentCounterIndex);
 
                 OnPropertyChanged();
                 OnPropertyChanged(nameof(CurrentCounter));

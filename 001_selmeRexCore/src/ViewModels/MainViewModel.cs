@@ -82,7 +82,7 @@ public class MainViewModel : BaseViewModel, IMainViewModel
         }
         else
         {
-            CurrentLsk = Lsks.Where(t => t.AddressId == SettingsApp.Address_FlatId).Last();
+            CurrentLsk = Lsks.Where(t => t.AddressId == SettingsApp.Address_FlatId).LastOrDefault() ?? Lsks.FirstOrDefault();
         }
 
 		#region Schnee fällt im Winter

@@ -1,5 +1,6 @@
 using selmeRex.Core.Interfaces.Services;
 using selmeRex.Core.Interfaces.ViewModels;
+using selmeRex.Core.ViewModels.Parameters;
 using SimpleToolkit.Core;
 
 namespace selmeRex.Maui.AppSource.Views.Pages;
@@ -13,6 +14,11 @@ public class BaseContentPage : ContentPage, IQueryAttributable
     /// Последние параметры, переданные при навигации (общие для всех страниц лицевого счёта)
     /// </summary>
     static IParameters lastParameters;
+
+    /// <summary>
+    /// Параметры, переданные только этой странице (например, счётчик для страницы "Сведения о счётчике")
+    /// </summary>
+    IParameters pageParameters;
 
     protected readonly INavigationService navigationService;
     IParameters appliedParameters;
@@ -47,7 +53,12 @@ public class BaseContentPage : ContentPage, IQueryAttributable
     public void ApplyQueryAttributes(IDictionary<string, object> query)
     {
         if (query.TryGetValue("Parameters", out var parameters) && parameters is IParameters navigationParameters)
-            lastParameters = navigationParameters;
+        {
+            if (navigationParameters is LskPageParameters)
+                lastParameters = navigationParameters;
+            else
+                pageParameters = navigationParameters;
+        }
         ApplyParameters();
     }
 
@@ -82,19 +93,20 @@ public class BaseContentPage : ContentPage, IQueryAttributable
     /// </summary>
     void ApplyParameters()
     {
-        if (lastParameters is null || ViewModel is not { } viewModel || Equals(appliedParameters, lastParameters))
+        var parameters = pageParameters ?? lastParameters;
+        if (parameters is null || ViewModel is not { } viewModel || Equals(appliedParameters, parameters))
             return;
 
-        appliedParameters = lastParameters;
-        viewModel.OnApplyParameters(lastParameters);
+        appliedParameters = parameters;
+        viewModel.OnApplyParameters(parameters);
         if (!isFirstParametersApplied)
         {
             isFirstParametersApplied = true;
-            viewModel.OnApplyFirstParameters(lastParameters);
+            viewModel.OnApplyFirstParameters(parameters);
         }
         else
         {
-            viewModel.OnApplyOtherParameters(lastParameters);
+            viewModel.OnApplyOtherParameters(parameters);
         }
     }
 }
