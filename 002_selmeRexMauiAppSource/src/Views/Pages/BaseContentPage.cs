@@ -11,7 +11,7 @@ namespace selmeRex.Maui.AppSource.Views.Pages;
 public class BaseContentPage : ContentPage, IQueryAttributable
 {
     /// <summary>
-    /// Последние параметры, переданные при навигации (общие для всех страниц лицевого счёта)
+    /// Последние параметры лицевого счёта, переданные при навигации (общие для всех страниц лицевого счёта)
     /// </summary>
     static IParameters lastParameters;
 
