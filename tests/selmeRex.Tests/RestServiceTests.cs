@@ -102,7 +102,7 @@ public class RestServiceTests
     {
         var rest = await SignedInWithFlat();
         var debts = await rest.GetPayDebt("101");
-        var period = debts.First(d => d.Period != "999999").Period;
+        var period = debts.Last(d => d.Period != "999999").Period;
         var contract = debts.First(d => d.Period == "999999");
 
         var byPeriod = await rest.SetPrepay("100", [period], []);
@@ -112,6 +112,9 @@ public class RestServiceTests
         var both = await rest.SetPrepay("100000", [period], [contract.Serv + "_" + contract.Dogovor]);
         Assert.Contains(both, d => d.Dogovor == contract.Dogovor);
         Assert.Contains(both, d => d.Period == period);
+
+        // without lists nothing is chosen: the oldest debts come first, whatever the last call chose
+        Assert.All(await rest.SetPrepay("100"), d => Assert.NotEqual(period, d.Period));
     }
 
     [Fact]
@@ -122,6 +125,7 @@ public class RestServiceTests
         var vpay = await rest.GetVpay("1000", "2");
         Assert.True(decimal.Parse(vpay.Summ, System.Globalization.CultureInfo.InvariantCulture) > 0);
 
+        SettingsApp.User_Email = "petr+pay@example.com";
         var link = await rest.SetMkPay(150.75m, "1", ["202403"], []);
         Assert.False(string.IsNullOrEmpty(link.payid));
         using var http = new HttpClient();
@@ -129,6 +133,34 @@ public class RestServiceTests
         Assert.Contains(link.payid, page);
         // the sum is sent with a dot whatever the phone's culture
         Assert.Contains("150.75", page);
+        Assert.Contains("petr+pay@example.com", System.Net.WebUtility.HtmlDecode(page));
+        SettingsApp.User_Email = "";
+
+        var withoutLists = await http.GetStringAsync((await rest.SetMkPay(10m, "2")).link);
+        Assert.DoesNotContain("202403", withoutLists);
+    }
+
+    [Fact]
+    public async Task ARequestDoesNotHoldTheCallingThreadWhileItWaits()
+    {
+        var rest = await SignedInWithFlat();
+
+        var debts = rest.GetDebts("101");
+
+        Assert.False(debts.IsCompleted);
+        Assert.NotEmpty(await debts);
+    }
+
+    [Fact]
+    public async Task PaymentWithoutRegistrationNeedsNoSignedInUser()
+    {
+        var rest = PortalFixture.Rest();
+        SettingsApp.Auth_AuthId = "";
+        ResetToken();
+        SettingsApp.Address_FlatIdForPaymentWOReg = "201";
+
+        Assert.Equal("20000201", (await rest.SetPrepayForPaymentWOReg("10")).First().Flsk);
+        Assert.False(string.IsNullOrEmpty((await rest.SetMkPayForPaymentWOReg(100m, "1")).link));
     }
 
     [Fact]

@@ -20,8 +20,9 @@ namespace selmeRex.Core.Helpers
         /// </summary>
         public static class RestServices
         {
-            public const string SignInUrl = "https://www.utility-portal.example/portal5/app_hint.php?t=mobauth&login={0}&pass={1}";
-            public const string SignUpUrl = "https://www.utility-portal.example/portal5/app_hint.php?t=mobcreate&login={0}&pass={1}";
+            // Логин и пароль передаются не в адресе, а в теле POST-запроса (операции mobauth и mobcreate).
+            public const string SignInUrl = "https://www.utility-portal.example/portal5/app_hint.php";
+            public const string SignUpUrl = "https://www.utility-portal.example/portal5/app_hint.php";
 
             public const string GetTokenUrl = "https://www.utility-portal.example/portal5/app_hint.php?t=token&v={0}";
             public const string GetStreetUrl = "https://www.utility-portal.example/portal5/app_hint.php?t=street&k={0}";

@@ -78,7 +78,7 @@ namespace selmeRex.Core.Services
             {
                 // Get a fresh access token
                 _accessTokenAuthId = SettingsApp.Auth_AuthId;
-                _accessToken = await FetchToken();
+                _accessToken = await FetchToken().ConfigureAwait(false);
             }
             return _accessToken;
         }
@@ -92,7 +92,7 @@ namespace selmeRex.Core.Services
             var accessTokenUrl = $"app_hint.php?t=token&v={SettingsApp.Auth_AuthId}";
 
             // Return the results for the call to GetAsync - rest client is capable of deserializing this object
-            return await GetAsync<AccessTokenModel>(accessTokenUrl);
+            return await GetAsync<AccessTokenModel>(accessTokenUrl).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace selmeRex.Core.Services
             if (_accessTokenForPaymentWOReg is not { Expired: false })
             {
                 // Get a fresh access token
-                _accessTokenForPaymentWOReg = await FetchTokenForPaymentWOReg();
+                _accessTokenForPaymentWOReg = await FetchTokenForPaymentWOReg().ConfigureAwait(false);
             }
             return _accessTokenForPaymentWOReg;
         }
@@ -115,7 +115,7 @@ namespace selmeRex.Core.Services
             var accessTokenOAuthUrl = $"app_hint_test.php?t=token&v={Constants.IdForPaymentWORegToken}";
 
             // Return the results for the call to GetAsync - rest client is capable of deserializing this object
-            return await GetAsync<AccessTokenModel>(accessTokenOAuthUrl);
+            return await GetAsync<AccessTokenModel>(accessTokenOAuthUrl).ConfigureAwait(false);
         }
         #endregion
 
@@ -126,26 +126,27 @@ namespace selmeRex.Core.Services
         public async Task<ObservableCollection<AddressModel>> GetAddress(AddressType addressType)
         {
             // Street is the default for any AddressType other than House or Flat.
-            var addressUrl = $"app_hint.php?t=street&k={GetAccessToken().Result.Token}";
+            var addressUrl = $"app_hint.php?t=street&k={(await GetAccessToken().ConfigureAwait(false)).Token}";
             switch (addressType)
             {
                 case AddressType.House:
-                    addressUrl = $"app_hint.php?t=house&v={SettingsApp.Address_StreetId}&k={GetAccessToken().Result.Token}";
+                    addressUrl = $"app_hint.php?t=house&v={SettingsApp.Address_StreetId}&k={(await GetAccessToken().ConfigureAwait(false)).Token}";
                     break;
                 case AddressType.Flat:
-                    addressUrl = $"app_hint.php?t=flat&v={SettingsApp.Address_HouseId}&k={GetAccessToken().Result.Token}";
+                    addressUrl = $"app_hint.php?t=flat&v={SettingsApp.Address_HouseId}&k={(await GetAccessToken().ConfigureAwait(false)).Token}";
                     break;
             }
-            return await GetAsync<ObservableCollection<AddressModel>>(addressUrl);
+            return await GetAsync<ObservableCollection<AddressModel>>(addressUrl).ConfigureAwait(false);
         }
 
         /// <summary>
-        /// Links the flat whose id is in Address_FlatId; the password goes in the query string.
+        /// Links the flat whose id is in Address_FlatId; the password goes in the query string,
+        /// escaped.
         /// </summary>
         public async Task<ApiResultModel> AddAddress(string password)
         {
-            var addressUrl = $"app_hint.php?t=mobadd&v={SettingsApp.Address_FlatId}&k={GetAccessToken().Result.Token}&pass={password}";
-            return await GetAsync<ApiResultModel>(addressUrl);
+            var addressUrl = $"app_hint.php?t=mobadd&v={SettingsApp.Address_FlatId}&k={(await GetAccessToken().ConfigureAwait(false)).Token}&pass={Uri.EscapeDataString(password)}";
+            return await GetAsync<ApiResultModel>(addressUrl).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -153,14 +154,14 @@ namespace selmeRex.Core.Services
         /// </summary>
         public async Task<ApiResultModel> DeleteAddress(string flatId)
         {
-            var addressUrl = $"app_hint.php?t=mobdel&v={flatId}&k={GetAccessToken().Result.Token}";
-            return await GetAsync<ApiResultModel>(addressUrl);
+            var addressUrl = $"app_hint.php?t=mobdel&v={flatId}&k={(await GetAccessToken().ConfigureAwait(false)).Token}";
+            return await GetAsync<ApiResultModel>(addressUrl).ConfigureAwait(false);
         }
 
         public async Task<ObservableCollection<AccountAddressModel>> GetAddressesList()
         {
-            var accountUrl = $"app_hint.php?t=moblist&k={GetAccessToken().Result.Token}";
-            return await GetAsync<ObservableCollection<AccountAddressModel>>(accountUrl);
+            var accountUrl = $"app_hint.php?t=moblist&k={(await GetAccessToken().ConfigureAwait(false)).Token}";
+            return await GetAsync<ObservableCollection<AccountAddressModel>>(accountUrl).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -168,20 +169,20 @@ namespace selmeRex.Core.Services
         /// </summary>
         public async Task<ObservableCollection<DebtModel>> GetDebts(string lskId)
         {
-            var accountUrl = $"app_hint.php?t=debt&v={lskId}&k={GetAccessToken().Result.Token}";
-            return await GetAsync<ObservableCollection<DebtModel>>(accountUrl);
+            var accountUrl = $"app_hint.php?t=debt&v={lskId}&k={(await GetAccessToken().ConfigureAwait(false)).Token}";
+            return await GetAsync<ObservableCollection<DebtModel>>(accountUrl).ConfigureAwait(false);
         }
 
         public async Task<ObservableCollection<CountModel>> GetCounts(string lskId)
         {
-            var accountUrl = $"app_hint.php?t=count&v={lskId}&k={GetAccessToken().Result.Token}";
-            return await GetAsync<ObservableCollection<CountModel>>(accountUrl);
+            var accountUrl = $"app_hint.php?t=count&v={lskId}&k={(await GetAccessToken().ConfigureAwait(false)).Token}";
+            return await GetAsync<ObservableCollection<CountModel>>(accountUrl).ConfigureAwait(false);
         }
 
         public async Task<ObservableCollection<CounterModel>> GetCounters(string lskId)
         {
-            var accountUrl = $"app_hint.php?t=counters&k={GetAccessToken().Result.Token}&v={lskId}";
-            return await GetAsync<ObservableCollection<CounterModel>>(accountUrl);
+            var accountUrl = $"app_hint.php?t=counters&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={lskId}";
+            return await GetAsync<ObservableCollection<CounterModel>>(accountUrl).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -194,32 +195,35 @@ namespace selmeRex.Core.Services
             string counterId)
         {
             // A comma decimal separator is changed to a dot, e.g. "12,5" is sent as "12.5".
-            var url = $"app_hint.php?t=setcounter&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatId}&volume={volume.ToString().Replace(",",".")}&num={num}&crc={crc}&counterid={counterId}";
-            return await GetAsync<ApiResultModel>(url);
+            var url = $"app_hint.php?t=setcounter&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&volume={volume.ToString().Replace(",",".")}&num={num}&crc={crc}&counterid={counterId}";
+            return await GetAsync<ApiResultModel>(url).ConfigureAwait(false);
         }
 
         public async Task<ObservableCollection<PayDebtModel>> SetPrepay(string sum,string [] periods = null,string [] exts = null)
         {
-            var url = $"app_hint.php?t=prepay&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatId}&period={periodString}&ext={extsString}&sum={sum}";
+            periods ??= [];
+            exts ??= [];
+            var url = $"app_hint.php?t=prepay&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&sum={sum}";
             // Aggregate throws on an empty array, so every join is guarded by a Length check. Only
-            // non-empty lists are sent, comma-joined, e.g. {"a","b"} becomes "a,b".
+            // non-empty lists are sent, comma-joined, e.g. {"a","b"} becomes "a,b"; a missing list
+            // counts as empty.
             if (periods.Length == 0 && exts.Length != 0)
             {
                 extsString = exts.Aggregate((current, next) => current + "," + next);
-                url = $"app_hint.php?t=prepay&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatId}&ext={extsString}&sum={sum}";
+                url = $"app_hint.php?t=prepay&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&ext={extsString}&sum={sum}";
             }
             if (periods.Length != 0 && exts.Length == 0)
             {
                 periodString = periods.Aggregate((current, next) => current + "," + next);
-                url = $"app_hint.php?t=prepay&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatId}&period={periodString}&sum={sum}";
+                url = $"app_hint.php?t=prepay&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&period={periodString}&sum={sum}";
             }
             if (periods.Length != 0 && exts.Length != 0)
             {
                 periodString = periods.Aggregate((current, next) => current + "," + next);
                 extsString = exts.Aggregate((current, next) => current + "," + next);
-                url = $"app_hint.php?t=prepay&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatId}&period={periodString}&ext={extsString}&sum={sum}";
+                url = $"app_hint.php?t=prepay&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&period={periodString}&ext={extsString}&sum={sum}";
             }
-            return await GetAsync<ObservableCollection<PayDebtModel>>(url);
+            return await GetAsync<ObservableCollection<PayDebtModel>>(url).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -227,14 +231,14 @@ namespace selmeRex.Core.Services
         /// </summary>
         public async Task<ObservableCollection<PayDebtModel>> SetPrepayForPaymentWOReg(string sum)
         {
-            var url = $"app_hint_test.php?t=prepay&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatIdForPaymentWOReg}&sum={sum}";
-            return await GetAsync<ObservableCollection<PayDebtModel>>(url);
+            var url = $"app_hint_test.php?t=prepay&k={(await GetAccessTokenForPaymentWOReg().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatIdForPaymentWOReg}&sum={sum}";
+            return await GetAsync<ObservableCollection<PayDebtModel>>(url).ConfigureAwait(false);
         }
 
         public async Task<ObservableCollection<PayHistoryModel>> GetPaysHistory(string lskId)
         {
-            var paysUrl = $"app_hint.php?t=pays&v={lskId}&k={GetAccessToken().Result.Token}";
-            return await GetAsync<ObservableCollection<PayHistoryModel>>(paysUrl);
+            var paysUrl = $"app_hint.php?t=pays&v={lskId}&k={(await GetAccessToken().ConfigureAwait(false)).Token}";
+            return await GetAsync<ObservableCollection<PayHistoryModel>>(paysUrl).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -243,26 +247,29 @@ namespace selmeRex.Core.Services
         /// </summary>
         public async Task<PaymentLinkModel> SetMkPay(decimal? sum, string paymentType, string[] periods = null, string[] exts = null)
         {
-            var url = $"app_hint.php?t=mkpay&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatId}&period={periodString}&ext={extsString}&sum={sum.ToString().Replace(",", ".")}&optype={paymentType}&email={SettingsApp.User_Email}";
+            periods ??= [];
+            exts ??= [];
+            var email = Uri.EscapeDataString(SettingsApp.User_Email ?? "");
+            var url = $"app_hint.php?t=mkpay&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&sum={sum.ToString().Replace(",", ".")}&optype={paymentType}&email={email}";
             // Period and ext are added only when their list is non-empty, and comma-joined as in
             // SetPrepay.
             if (periods.Length == 0 && exts.Length != 0)
             {
                 extsString = exts.Aggregate((current, next) => current + "," + next);
-                url = $"app_hint.php?t=mkpay&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatId}&ext={extsString}&sum={sum.ToString().Replace(",", ".")}&optype={paymentType}&email={SettingsApp.User_Email}";
+                url = $"app_hint.php?t=mkpay&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&ext={extsString}&sum={sum.ToString().Replace(",", ".")}&optype={paymentType}&email={email}";
             }
             if (periods.Length != 0 && exts.Length == 0)
             {
                 periodString = periods.Aggregate((current, next) => current + "," + next);
-                url = $"app_hint.php?t=mkpay&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatId}&period={periodString}&sum={sum.ToString().Replace(",",".")}&optype={paymentType}&email={SettingsApp.User_Email}";
+                url = $"app_hint.php?t=mkpay&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&period={periodString}&sum={sum.ToString().Replace(",",".")}&optype={paymentType}&email={email}";
             }
             if (periods.Length != 0 && exts.Length != 0)
             {
                 periodString = periods.Aggregate((current, next) => current + "," + next);
                 extsString = exts.Aggregate((current, next) => current + "," + next);
-                url = $"app_hint.php?t=mkpay&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatId}&period={periodString}&ext={extsString}&sum={sum.ToString().Replace(",",".")}&optype={paymentType}&email={SettingsApp.User_Email}";
+                url = $"app_hint.php?t=mkpay&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&period={periodString}&ext={extsString}&sum={sum.ToString().Replace(",",".")}&optype={paymentType}&email={email}";
             }
-            return await GetAsync<PaymentLinkModel>(url);
+            return await GetAsync<PaymentLinkModel>(url).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -270,26 +277,26 @@ namespace selmeRex.Core.Services
         /// </summary>
         public async Task<PaymentLinkModel> SetMkPayForPaymentWOReg(decimal? sum, string paymentType)
         {
-            var url = $"app_hint.php?t=mkpay&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatIdForPaymentWOReg}&sum={sum.ToString().Replace(",", ".")}&optype={paymentType}";
-            return await GetAsync<PaymentLinkModel>(url);
+            var url = $"app_hint.php?t=mkpay&k={(await GetAccessTokenForPaymentWOReg().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatIdForPaymentWOReg}&sum={sum.ToString().Replace(",", ".")}&optype={paymentType}";
+            return await GetAsync<PaymentLinkModel>(url).ConfigureAwait(false);
         }
 
         public async Task<VpayModel> GetVpay(string summ, string optype)
         {
-            var url = $"app_hint_test.php?t=vpay&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatId}&sum={summ}&optype={optype}";
-            return await GetAsync<VpayModel>(url);
+            var url = $"app_hint_test.php?t=vpay&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&sum={summ}&optype={optype}";
+            return await GetAsync<VpayModel>(url).ConfigureAwait(false);
         }
 
         public async Task<ObservableCollection<AboutUKModel>> GetUKInfo(string lskId)
         {
-            var url = $"app_hint.php?t=info&k={GetAccessToken().Result.Token}&v={lskId}";
-            return await GetAsync<ObservableCollection<AboutUKModel>>(url);
+            var url = $"app_hint.php?t=info&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={lskId}";
+            return await GetAsync<ObservableCollection<AboutUKModel>>(url).ConfigureAwait(false);
         }
 
         public async Task<ObservableCollection<PayDebtModel>> GetPayDebt(string lskId)
         {
-            var url = $"app_hint.php?t=paydebt&v={lskId}&k={GetAccessToken().Result.Token}";
-            return await GetAsync<ObservableCollection<PayDebtModel>>(url);
+            var url = $"app_hint.php?t=paydebt&v={lskId}&k={(await GetAccessToken().ConfigureAwait(false)).Token}";
+            return await GetAsync<ObservableCollection<PayDebtModel>>(url).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -302,7 +309,7 @@ namespace selmeRex.Core.Services
             {
                 Method = "setuinfo",
                 UserInfo = userName,
-                Token = GetAccessToken().Result.Token,
+                Token = (await GetAccessToken().ConfigureAwait(false)).Token,
                 UserInfoType = "name"
             };
 
@@ -336,7 +343,7 @@ namespace selmeRex.Core.Services
             {
                 Method = "setuinfo",
                 UserInfo = userEmail,
-                Token = GetAccessToken().Result.Token,
+                Token = (await GetAccessToken().ConfigureAwait(false)).Token,
                 UserInfoType = "mail"
             };
 
@@ -361,26 +368,30 @@ namespace selmeRex.Core.Services
 
         public async Task<ApiResultModel> SetMessage(string message,string userName = null,string userEmail = null)
         {
-            var url = $"app_hint_test.php?t=message&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatId}&name={userName}&email={userEmail}&text={message}";
+            // The text, name and email go in the query string, so they are escaped.
+            message = Uri.EscapeDataString(message ?? "");
+            if (userName != null) userName = Uri.EscapeDataString(userName);
+            if (userEmail != null) userEmail = Uri.EscapeDataString(userEmail);
+            var url = $"app_hint_test.php?t=message&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&name={userName}&email={userEmail}&text={message}";
             // A null name or email is left out of the query. An empty string is still sent as an
             // empty parameter.
             if (userName != null && userEmail != null)
             {
-                url = $"app_hint_test.php?t=message&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatId}&name={userName}&email={userEmail}&text={message}";
+                url = $"app_hint_test.php?t=message&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&name={userName}&email={userEmail}&text={message}";
             }
             if (userName != null && userEmail == null)
             {
-                url = $"app_hint_test.php?t=message&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatId}&name={userName}&text={message}";
+                url = $"app_hint_test.php?t=message&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&name={userName}&text={message}";
             }
             if (userName == null && userEmail != null)
             {
-                url = $"app_hint_test.php?t=message&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatId}&email={userEmail}&text={message}";
+                url = $"app_hint_test.php?t=message&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&email={userEmail}&text={message}";
             }
             if (userName == null && userEmail == null)
             {
-                url = $"app_hint_test.php?t=message&k={GetAccessToken().Result.Token}&v={SettingsApp.Address_FlatId}&text={message}";
+                url = $"app_hint_test.php?t=message&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&text={message}";
             }
-            return await GetAsync<ApiResultModel>(url);
+            return await GetAsync<ApiResultModel>(url).ConfigureAwait(false);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace selmeRex.Core.Services.Base
         // Handles the GET requests
         protected async Task<T> GetAsync<T>(string resource)
         {
-            var data = await GetJsonAsync(resource);
+            var data = await GetJsonAsync(resource).ConfigureAwait(false);
             return JsonConvert.DeserializeObject<T>(data);
         }
 
@@ -46,11 +46,12 @@ namespace selmeRex.Core.Services.Base
                 throw new InternetConnectionException();
             }
 
-            // Combine the base URL with the resource path
-            var result = _httpClient.GetAsync(new Uri(_httpClient.BaseAddress, resource)).GetAwaiter().GetResult();
+            // Combine the base URL with the resource path. The rest of the request does not need the
+            // caller's context, so a caller that blocks on the task does not wait for itself.
+            var result = await _httpClient.GetAsync(new Uri(_httpClient.BaseAddress, resource)).ConfigureAwait(false);
             // A non-2xx status throws here, so the body is never deserialized.
             result.EnsureSuccessStatusCode();
-            var json = await result.Content.ReadAsStringAsync();
+            var json = await result.Content.ReadAsStringAsync().ConfigureAwait(false);
             return json;
         }
 
