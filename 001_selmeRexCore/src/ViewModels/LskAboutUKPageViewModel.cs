@@ -103,25 +103,33 @@ namespace selmeRex.Core.ViewModels
 
             _ = Task.Run(async () =>
             {
-                // Список дополняется до публикации, чтобы привязка не читала его во время изменения
-                var infoUK = await restService.GetUKInfo(lskParameters.lskId);
+                try
+                {
+                    // Список дополняется до публикации, чтобы привязка не читала его во время изменения
+                    var infoUK = await restService.GetUKInfo(lskParameters.lskId);
 
-                OrgCaption = infoUK.Where(x => x.Label == "Обслуживающая организация").FirstOrDefault()?.Label;
-                OrgName = infoUK.Where(x => x.Label == "Обслуживающая организация").FirstOrDefault()?.Value;
-                infoUK.Remove(infoUK.Where(x => x.Label == "Обслуживающая организация").FirstOrDefault());
-                InfoUK = infoUK;
+                    OrgCaption = infoUK.Where(x => x.Label == "Обслуживающая организация").FirstOrDefault()?.Label;
+                    OrgName = infoUK.Where(x => x.Label == "Обслуживающая организация").FirstOrDefault()?.Value;
+                    infoUK.Remove(infoUK.Where(x => x.Label == "Обслуживающая организация").FirstOrDefault());
+                    InfoUK = infoUK;
 
-                IsPhoneButtonVisible = InfoUK.Where(x => x.Label == "Телефон обсл. организации").FirstOrDefault() is not null;
-                IsEmailButtonVisible = InfoUK.Where(x => x.Label == "E-mail обсл. организации").FirstOrDefault() is not null;
-                IsSiteButtonVisible = InfoUK.Where(x => x.Label == "Сайт обсл. организации").FirstOrDefault() is not null;
+                    IsPhoneButtonVisible = InfoUK.Where(x => x.Label == "Телефон обсл. организации").FirstOrDefault() is not null;
+                    IsEmailButtonVisible = InfoUK.Where(x => x.Label == "E-mail обсл. организации").FirstOrDefault() is not null;
+                    IsSiteButtonVisible = InfoUK.Where(x => x.Label == "Сайт обсл. организации").FirstOrDefault() is not null;
                 
-                if (InfoUK.Count == 0)
-                {
-                    CurrentState = "Empty";
+                    if (InfoUK.Count == 0)
+                    {
+                        CurrentState = "Empty";
+                    }
+                    else
+                    {
+                        CurrentState = "Success";
+                    }
                 }
-                else
+                catch (Exception)
                 {
-                    CurrentState = "Success";
+                    // Ошибка запроса (например, нет связи) показывается, а не бесконечная загрузка
+                    CurrentState = "Error";
                 }
             });  
         }

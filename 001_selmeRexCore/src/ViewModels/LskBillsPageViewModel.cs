@@ -72,32 +72,41 @@ namespace selmeRex.Core.ViewModels
 
             _ = Task.Run(async () =>
             {
-                DebtsModels = await restService.GetDebts(lskParameters.lskId);
-                CountsModels = await restService.GetCounts(lskParameters.lskId);
+                try
+                {
+                    DebtsModels = await restService.GetDebts(lskParameters.lskId);
+                    CountsModels = await restService.GetCounts(lskParameters.lskId);
 
-                if (DebtsModels.Count == 0)
-                {
-                    DebtsCurrentState = "Empty";
-                }
-                else
-                {
-                    DebtsCurrentState = "Success";
-                }
+                    if (DebtsModels.Count == 0)
+                    {
+                        DebtsCurrentState = "Empty";
+                    }
+                    else
+                    {
+                        DebtsCurrentState = "Success";
+                    }
 
-                if (CountsModels.Count == 0)
-                {
-                    CountsCurrentState = "Empty";
-                }
-                else
-                {
-                    CountsCurrentState = "Success";
-                }
+                    if (CountsModels.Count == 0)
+                    {
+                        CountsCurrentState = "Empty";
+                    }
+                    else
+                    {
+                        CountsCurrentState = "Success";
+                    }
 
-                Microsoft.Maui.Controls.Device.BeginInvokeOnMainThread(() =>
+                    Microsoft.Maui.Controls.Device.BeginInvokeOnMainThread(() =>
+                    {
+                        Exchange.Data.DebtsDataGridView.CollapseAllGroups(true);
+                        Exchange.Data.CountsDataGridView.CollapseAllGroups(true);
+                    });
+                }
+                catch (Exception)
                 {
-                    Exchange.Data.DebtsDataGridView.CollapseAllGroups(true);
-                    Exchange.Data.CountsDataGridView.CollapseAllGroups(true);
-                });
+                    // Ошибка запроса (например, нет связи) показывается, а не бесконечная загрузка
+                    DebtsCurrentState = "Error";
+                    CountsCurrentState = "Error";
+                }
             });  
         }
     }

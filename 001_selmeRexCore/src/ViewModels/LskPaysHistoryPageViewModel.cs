@@ -47,7 +47,7 @@ public class LskPaysHistoryPageViewModel : BasePageViewModel, ILskPaysHistoryPag
         get => fromYear;
         set
         {
-			if (value < 2021 || value > 2024)
+			if (value < 2021 || value > DateTime.Now.Year)
 				throw new ArgumentOutOfRangeException();
 			fromYear = value;
 			OnPropertyChanged(nameof(FromYear));
@@ -59,7 +59,7 @@ public class LskPaysHistoryPageViewModel : BasePageViewModel, ILskPaysHistoryPag
         get => toYear;
         set
         {
-			if (value < 2021 || value > 2024)
+			if (value < 2021 || value > DateTime.Now.Year)
 				throw new ArgumentOutOfRangeException();
 			toYear = value;
 			OnPropertyChanged(nameof(ToYear));
@@ -108,7 +108,11 @@ public class LskPaysHistoryPageViewModel : BasePageViewModel, ILskPaysHistoryPag
 
                 Device.BeginInvokeOnMainThread(() => Exchange.Data.PaysHistoryDataGridView.CollapseAllGroups(true));
             }
-            catch (InternetConnectionException) { }
+            catch (Exception)
+            {
+                // Например, пропала связь: показывается ошибка, а не бесконечная загрузка
+                PaysHistoryCurrentState = "Error";
+            }
         });
     }
     #endregion

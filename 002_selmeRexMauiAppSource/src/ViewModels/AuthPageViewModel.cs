@@ -183,7 +183,7 @@ namespace selmeRex.Maui.AppSource.ViewModels
                     }
                     // Registering does not sign the user in. On success the view switches back to
                     // the sign-in form.
-                    ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Пользователь зарегистрирован", ActionPopupMessageType.Error);
+                    ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Пользователь зарегистрирован", ActionPopupMessageType.Information);
                     IsSignInVisible = true;
                     IsSignUpVisible = false;
                 }

@@ -98,16 +98,24 @@ namespace selmeRex.Maui.AppSource.ViewModels
         {
             IsBusy = true;
             // The load runs on a pool task that is not awaited, so the caller returns at once with
-            // IsBusy true; IsBusy turns false only after the response is assigned.
+            // IsBusy true; IsBusy turns false after the response is assigned or the request fails.
             _ = Task.Run(async () =>
             {
-                await Task.Delay(500);
-                Searches = await _rest.GetAddress(AddressType);
-                // Both fields refer to the same collection, and filtering always builds new
-                // collections, so the full list stays intact for later searches.
-                allSearchSuggestions = Searches;
-                SearchSuggestions = allSearchSuggestions;
-                IsBusy = false;
+                try
+                {
+                    await Task.Delay(500);
+                    Searches = await _rest.GetAddress(AddressType);
+                    // Both fields refer to the same collection, and filtering always builds new
+                    // collections, so the full list stays intact for later searches.
+                    allSearchSuggestions = Searches;
+                    SearchSuggestions = allSearchSuggestions;
+                    IsBusy = false;
+                }
+                catch (Exception)
+                {
+                    // No network, say: the list loads when the picker opens again.
+                    IsBusy = false;
+                }
             });
         }
 

@@ -69,6 +69,8 @@ namespace selmeRex.Maui.AppSource.ViewModels
                 }
                 catch (Exception E)
                 {
+                    // A failed request (no network, say) shows the error instead of loading forever.
+                    PaymentCurrentState = "Error";
                 }
             });
         }
