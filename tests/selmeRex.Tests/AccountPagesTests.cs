@@ -1,4 +1,9 @@
 using System.Globalization;
+using selmeRex.Core.Models;
+using selmeRex.Core.SettingsStorage;
+using selmeRex.Core.ViewModels;
+using selmeRex.Core.ViewModels.Parameters;
+using selmeRex.Maui.AppSource.ViewModels;
 
 namespace selmeRex.Tests;
 
@@ -46,6 +51,32 @@ public class AccountPagesTests
     }
 
     [Fact]
+    public async Task PagesShowAnErrorInsteadOfLoadingWhenTheRequestFails()
+    {
+        var rest = PortalFixture.Rest(NetworkAccess.None);
+        var account = new LskPageParameters("101");
+        var bills = new LskBillsPageViewModel(rest, null);
+        var history = new LskPaysHistoryPageViewModel(rest, null);
+        var about = new LskAboutUKPageViewModel(rest, null);
+        bills.OnApplyFirstParameters(account);
+        history.OnApplyFirstParameters(account);
+        about.OnApplyFirstParameters(account);
+        var appRest = SettingsApp.App_RestService;
+        SettingsApp.App_RestService = rest;
+        var payment = new PaymentPageViewModel();
+        var picker = new GetAddressViewModel();
+        picker.GetDataByType(AddressType.Street);
+        SettingsApp.App_RestService = appRest;
+
+        for (var i = 0; i < 50 && (picker.IsBusy || new[] { bills.DebtsCurrentState, history.PaysHistoryCurrentState, about.CurrentState, payment.PaymentCurrentState }.Contains("Loading")); i++)
+            await Task.Delay(100);
+
+        Assert.Equal(["Error", "Error", "Error", "Error", "Error"],
+            [bills.DebtsCurrentState, bills.CountsCurrentState, history.PaysHistoryCurrentState, about.CurrentState, payment.PaymentCurrentState]);
+        Assert.False(picker.IsBusy);
+    }
+
+    [Fact]
     public async Task ReadingIsChangedInThePopupSentAndReloaded()
     {
         using var phone = await OpenAccount("201", "4444", "Гагарина ул., д. 5, кв. 15");
@@ -56,6 +87,9 @@ public class AccountPagesTests
         // an electricity meter's buttons step by 100, 10 and 1
         Assert.Contains("+11,00", phone.Do($"tap {reading}", "tap +10", "tap +1", "tap Ок"));
         Assert.DoesNotContain("+11,00", phone.Do("tap abordButtonBorder"));
+        // the aborted reading is not sent
+        Assert.Contains("[Item 1] Э-901377 | 0 | Показания не изменились", phone.Do("tap \"ПЕРЕДАТЬ ПОКАЗАНИЯ\""));
+        phone.Do("tap OK");
 
         phone.Do($"tap {reading}", "tap +10", "tap +1", "tap Ок");
         var result = phone.Do("tap \"ПЕРЕДАТЬ ПОКАЗАНИЯ\"");
@@ -71,7 +105,8 @@ public class AccountPagesTests
         using var phone = await OpenAccount("201", "4444", "Гагарина ул., д. 5, кв. 15");
         var counter = (await PortalFixture.Rest().GetCounters("201")).Single();
         var reading = counter.Counter.ToString("000000.000", new CultureInfo("ru-RU"));
-        phone.Do("tap Счётчики", $"tap {reading}", "tap -10", "tap Ок");
+        // an emptied field counts as the reading it had
+        phone.Do("tap Счётчики", $"tap {reading}", "clear ChangeCounterReadingsEntry", "tap -10", "tap Ок");
 
         Assert.Contains("Показания не могут быть меньше предыдущих", phone.Do("tap \"ПЕРЕДАТЬ ПОКАЗАНИЯ\""));
     }

@@ -34,7 +34,10 @@ public class AddressAndMenuTests
         phone.PickFlat("Ленина ул.", "д. 10", "кв. 1");
         Assert.Contains("[Label lblDropDown] кв. 1", phone.Screen);
         Assert.Contains("Пожалуйста, введите пароль!", phone.Do("tap \"ДОБАВИТЬ АДРЕС\""));
-        Assert.Contains("Неверный пароль!", phone.Do("tap Закрыть", "type passwordEntry 0000", "tap \"ДОБАВИТЬ АДРЕС\""));
+        // a sign that would end the address's query is sent as part of the password
+        Assert.Contains("Неверный пароль!", phone.Do("tap Закрыть", "type passwordEntry 1111#", "tap \"ДОБАВИТЬ АДРЕС\""));
+        Assert.Contains("Медленное подключение к Интернету", phone.Do("tap Закрыть", "net off", "type passwordEntry 1111", "tap \"ДОБАВИТЬ АДРЕС\""));
+        phone.Do("net on");
 
         var menu = phone.Do("tap Закрыть", "type passwordEntry 1111", "tap \"ДОБАВИТЬ АДРЕС\"");
         Assert.Contains("== MainMenuPage", menu);
@@ -111,6 +114,8 @@ public class AddressAndMenuTests
         Assert.Contains("[Label userNameLabel] Пётр", menu);
         Assert.Contains("[Label userEmailLabel] petr@example.com", menu);
         Assert.Equal("Пётр", Assert.Single(await PortalFixture.Rest().GetAddressesList()).UserName);
+        Assert.Contains("Медленное подключение к Интернету", phone.Do("net off", "tap userInformationButton", "type userNameEntry Иван", "tap Ок"));
+        phone.Do("tap Закрыть", "tap Отменить", "net on");
 
         Assert.Contains("== AuthPage", phone.Do("tap exitButton"));
         using var restarted = new Phone(phone.SettingsFile);
@@ -122,7 +127,7 @@ public class AddressAndMenuTests
     {
         using var phone = await SignedInNewUser();
         AddFirstFlat(phone);
-        var text = "Сообщение " + Guid.NewGuid().ToString("N")[..6];
+        var text = "Сообщение #2 & вопрос + " + Guid.NewGuid().ToString("N")[..6];
 
         phone.Do("tap menuButtonBorder", "tap technicalSupportButton");
         Assert.Contains("Введите текст сообщения!", phone.Do("tap sendButton"));

@@ -1,3 +1,6 @@
+using System.Globalization;
+using selmeRex.Maui.AppSource.Converters;
+
 namespace selmeRex.Tests;
 
 /// <summary>
@@ -36,6 +39,7 @@ public class PaymentTests
 
         Assert.DoesNotContain("== modal", phone.Do("tap Далее"));
         phone.Do("tap \"item 1\"");
+        Assert.DoesNotContain("== modal", phone.Do("type PayDebtSumEntry abc", "tap Далее"));
         Assert.DoesNotContain("== modal", phone.Do("type PayDebtSumEntry 9", "tap Далее"));
         Assert.DoesNotContain("== modal", phone.Do("type PayDebtSumEntry 15001", "tap Далее"));
         Assert.Contains("== modal PrepayPage", phone.Do("type PayDebtSumEntry 10", "tap Далее"));
@@ -72,8 +76,8 @@ public class PaymentTests
         phone.PickFlat("Ленина ул.", "д. 10", "кв. 1");
         Assert.Contains("лицевой счет 10000101", phone.Screen);
 
-        Assert.Contains("Пожалуйста, введите сумму для оплаты!", phone.Do("clear sumEntry", "tap paymentBorder"));
-        var card = phone.Do("tap Закрыть", "type sumEntry 750,50", "tap cardRadioButton");
+        Assert.Contains("Пожалуйста, введите сумму для оплаты!", phone.Do("clear sumEntry", "tap cardRadioButton", "tap paymentBorder"));
+        var card = phone.Do("tap Закрыть", "type sumEntry 750,50", "tap sbpRadioButton", "tap cardRadioButton");
         Assert.Contains($"СУММА К ОПЛАТЕ: {764.01m.ToString("c2", new System.Globalization.CultureInfo("ru-RU"))}", card);
         Assert.Contains("Комиссия за оплату банковской картой", card);
 
@@ -82,5 +86,41 @@ public class PaymentTests
         var payment = await http.GetStringAsync(link);
         Assert.Contains("Сумма: 750.50 руб.", payment);
         Assert.Contains("банковской картой", payment);
+
+        // a sum typed after the method was chosen is the one paid
+        link = phone.Do("type sumEntry 300", "tap paymentBorder").Split('\n').Single(line => line.StartsWith("BROWSER: "))["BROWSER: ".Length..];
+        Assert.Contains("Сумма: 300.00 руб.", await http.GetStringAsync(link));
+    }
+
+    [Fact]
+    public async Task PayWithoutRegistrationReadsTheAmountInAPhoneWithADecimalDot()
+    {
+        var login = await PortalFixture.NewUserWithFlats();
+        Environment.SetEnvironmentVariable("SELMEREX_CULTURE", "en-US");
+        try
+        {
+            using var phone = new Phone();
+            phone.SignIn(login, "secret1");
+            phone.Do("tap \"ОПЛАТИТЬ БЕЗ ПАРОЛЯ\"");
+            phone.PickFlat("Ленина ул.", "д. 10", "кв. 1");
+
+            Assert.Contains("764.01", phone.Do("type sumEntry 750.50", "tap cardRadioButton"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("SELMEREX_CULTURE", null);
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("ru-RU");
+        }
+    }
+
+    [Fact]
+    public void PaymentGroupConvertersTakeAMissingValue()
+    {
+        var culture = CultureInfo.CurrentCulture;
+
+        Assert.Equal("", new PeriodToDogovorConverter().Convert(null, typeof(string), null, culture));
+        Assert.Equal("", new PeriodToUkConverter().Convert(null, typeof(string), null, culture));
+        Assert.Equal("", new ExternalPeriodCodeToStringConverter().Convert(null, typeof(string), null, culture));
+        Assert.Null(new PeriodCodeConverter().Convert(null, typeof(string), null, culture));
     }
 }

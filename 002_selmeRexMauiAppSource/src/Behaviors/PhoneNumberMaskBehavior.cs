@@ -21,6 +21,7 @@ namespace selmeRex.Maui.AppSource.Behaviors
         protected override void OnDetachingFrom(Entry entry)
         {
             entry.TextChanged -= OnEntryTextChanged;
+            entry.Focused -= OnEntryTextFocused;
             base.OnDetachingFrom(entry);
         }
 

@@ -8,7 +8,7 @@ namespace selmeRex.Maui.AppSource.Converters
     {
         public object Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
         {
-            var sub = value as IEnumerable<object>;
+            var sub = value as IEnumerable<object> ?? [];
             var result = "";
             // Every element is cast to PayDebtModel, so any other element type throws.
             foreach (PayDebtModel model in sub)

@@ -19,8 +19,8 @@ namespace selmeRex.Maui.AppSource.Converters
             // This test must come before the digit pattern, because "999999" also matches six
             // digits.
             if (strValue == "999999") return "Услуги по прямым договорам";
-            // Text that is not exactly six digits is returned as it is.
-            if (!regex.IsMatch(strValue)) return strValue;
+            // Text that is not exactly six digits (or no text) is returned as it is.
+            if (!regex.IsMatch(strValue ?? "")) return strValue;
             {
                 // Characters 4–5 are the month. A month outside 01–12 leaves the result null.
                 switch (strValue.Substring(4, 2))

@@ -18,7 +18,7 @@ public class PeriodCodeToPeriodStringConverter : IValueConverter
 		var strValue = value as string;
 		// Checked first because "999999" also matches the six-digit pattern.
 		if (strValue == "999999") return "Услуги по прямым договорам";
-		if (!regex.IsMatch(strValue)) return strValue;
+		if (!regex.IsMatch(strValue ?? "")) return strValue;
 		
 		switch (strValue.Substring(4,2))
 		{

@@ -17,7 +17,7 @@ namespace selmeRex.Maui.AppSource.Converters
             var regex = new Regex(@"^\d\d\d\d\d\d$", RegexOptions.IgnoreCase);
             // Must come before the pattern test, which "999999" would also pass.
             if (periodValue == "999999") return periodValue; //услуги с прямым договором без разбивки по периоду
-            if (regex.IsMatch(periodValue!)) return "000000"; //услуги по ук с разбивкой по периоду
+            if (regex.IsMatch(periodValue ?? "")) return "000000"; //услуги по ук с разбивкой по периоду
             return "Ext"; //услуги другие(не начислено, сумма баланса)
         }
 

@@ -7,14 +7,14 @@ using Microsoft.Maui.Controls;
 namespace selmeRex.Maui.AppSource.Converters;
 
 /// <summary>
-/// Each pass overwrites the result, so only the last item's company name is shown. An empty list
-/// gives "". Items must be PayDebtModel.
+/// Each pass overwrites the result, so only the last item's company name is shown. An empty list,
+/// null or a value that is not a list gives "". Items must be PayDebtModel.
 /// </summary>
 public class PeriodToUkConverter : IValueConverter
 {
     public object? Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        var items = value as IEnumerable<object>;
+        var items = value as IEnumerable<object> ?? [];
         string result = "";
         foreach (var item in items)
         {

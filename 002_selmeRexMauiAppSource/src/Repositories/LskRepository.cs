@@ -28,12 +28,9 @@ namespace selmeRex.Maui.AppSource.Repositories
 
         public IList<Lsk> GetLsks()
         {
-            // The cache is cleared only while an address is being added or deleted. In every other
-            // call the fetched addresses are appended to those already held.
-            if (SettingsApp.App_IsAddNewAddress || SettingsApp.App_IsDeleting)
-            {
-                list.Clear();
-            }
+            // The cache is refilled from the fetched addresses on every call, so an address is never
+            // held twice.
+            list.Clear();
             // .Result blocks the calling thread until the address request completes.
             var addressListResp = new ObservableCollection<AccountAddressModel>(_rest.GetAddressesList().Result);
             if (addressListResp.Count != 0)

@@ -23,7 +23,6 @@ public partial class AddressPickerControlView : BasePopupPage
 
         // initialize shadow
         UpdateShadowOffset(0);
-        Window.SubscribeToSafeAreaChanges(OnSafeAreaChanged);
 
         AddressType = addressType;
 
@@ -31,6 +30,19 @@ public partial class AddressPickerControlView : BasePopupPage
         viewModel = new GetAddressViewModel();
         viewModel.GetDataByType(AddressType);
         this.BindingContext = viewModel;
+    }
+
+    // safe area followed while shown: the window is unknown in the constructor, and a closed popup stays unreferenced
+    protected override void OnAppearing()
+    {
+        base.OnAppearing();
+        Window?.SubscribeToSafeAreaChanges(OnSafeAreaChanged);
+    }
+
+    protected override void OnDisappearing()
+    {
+        base.OnDisappearing();
+        Window?.UnsubscribeFromSafeAreaChanges(OnSafeAreaChanged);
     }
 
     void UpdateShadowOffset(double scrollY)

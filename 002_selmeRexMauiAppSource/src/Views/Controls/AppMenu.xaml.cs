@@ -69,6 +69,8 @@ public partial class AppMenu : ContentView
         FillUserInfo();
 
         this.AbortAnimation(ShowAnimationKey);
+        // A hide still running would make the menu invisible again when it ends.
+        this.AbortAnimation(HideAnimationKey);
 
         Animation	animation = new();
 

@@ -39,6 +39,9 @@ public partial class ChangeCounterReadingsPopup : CommunityToolkit.Maui.Views.Po
     // Увеличить на
     private void ConsButtonClicked(object sender, System.EventArgs e)
     {
+        // Пустое или нечисловое поле считается прежними показаниями, как и при сохранении
+        if (!double.TryParse(ChangeCounterReadingsEntry.Text, out _))
+            ChangeCounterReadingsEntry.Text = string.Format("{0:000000.000}", oldCounter);
         // ClassId - строка с числом, на которое необходимо увеличить показания счетчика
         switch ((sender as Button).ClassId.ToString())
         {

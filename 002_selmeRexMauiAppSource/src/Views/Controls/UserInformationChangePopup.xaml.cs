@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 
 using CommunityToolkit.Maui.Views;
 
+using selmeRex.Core.Exceptions;
 using selmeRex.Core.Interfaces.Services;
 using selmeRex.Core.Models;
 using selmeRex.Core.SettingsStorage;
@@ -35,33 +36,53 @@ namespace selmeRex.Maui.AppSource.Views.Controls
 			var but = sender as Button;
 			if (but.Text == "Ок")
 			{
-				resultModels = await _rest.SetUserName(userNameEntry.Text);
-				if (resultModels.error_code == "0")
+				try
 				{
-					accountAddressModels = new(_rest.GetAddressesList().Result);
-					SettingsApp.User_Name = accountAddressModels.FirstOrDefault().UserName;
-					SettingsApp.SaveSettings();
-				}
-				if (userEmailEntry.Text == "")
-				{
-					SettingsApp.User_Email = "";
-					SettingsApp.SaveSettings();
-				}
-				else
-				{
-					resultModels = await _rest.SetUserEmail(userEmailEntry.Text);
+					resultModels = await _rest.SetUserName(userNameEntry.Text);
 					if (resultModels.error_code == "0")
 					{
-						accountAddressModels = new(_rest.GetAddressesList().Result);
-						SettingsApp.User_Email = accountAddressModels.FirstOrDefault().UserEmail;
+						accountAddressModels = new(await _rest.GetAddressesList());
+						SettingsApp.User_Name = accountAddressModels.FirstOrDefault().UserName;
 						SettingsApp.SaveSettings();
 					}
+					if (userEmailEntry.Text == "")
+					{
+						SettingsApp.User_Email = "";
+						SettingsApp.SaveSettings();
+					}
+					else
+					{
+						resultModels = await _rest.SetUserEmail(userEmailEntry.Text);
+						if (resultModels.error_code == "0")
+						{
+							accountAddressModels = new(await _rest.GetAddressesList());
+							SettingsApp.User_Email = accountAddressModels.FirstOrDefault().UserEmail;
+							SettingsApp.SaveSettings();
+						}
+					}
+				}
+				// Окно остаётся открытым: данные можно отправить ещё раз
+				catch (InternetConnectionException)
+				{
+					ShowActionPopup("Медленное подключение к Интернету или его отсутствие. Пожалуйста, проверьте подключение к Интернету и повторите попытку.", ActionPopupMessageType.NoInternet);
+					return;
+				}
+				catch (Exception ex)
+				{
+					ShowActionPopup("Что-то пошло не так. Если проблема не устранена, пожалуйста, свяжитесь со службой поддержки по адресу xxx@xxx с сообщением об ошибке: " + ex.Message, ActionPopupMessageType.Error);
+					return;
 				}
 
 				Close();
 			}
 			else
 				Close();
+		}
+
+		static void ShowActionPopup(string message, ActionPopupMessageType messageType)
+		{
+			var popup = new ActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), message, messageType);
+			DependencyService.Get<IPopupService>().ShowPopup(popup);
 		}
 	}
 }

@@ -32,9 +32,6 @@ public partial class AddAddressPage : ContentPage
         {
             _rest = SettingsApp.App_RestService;
             InitializeComponent();
-            // Padding follows the safe area on the left, top and right; the bottom inset is always
-            // dropped.
-            Window.SubscribeToSafeAreaChanges(OnSafeAreaChanged);
             streetDropDownControl.IsEnabled = true;
             houseDropDownControl.IsEnabled = true;
             flatDropDownControl.IsEnabled = true;
@@ -47,6 +44,9 @@ public partial class AddAddressPage : ContentPage
 	    protected override void OnAppearing()
         {
             base.OnAppearing();
+            // Padding follows the safe area on the left, top and right; the bottom inset is always
+            // dropped. The window is known only once the page is shown.
+            Window?.SubscribeToSafeAreaChanges(OnSafeAreaChanged);
             // Street chosen but no house: the house picker opens, while the flat picker and
             // password stay locked.
             if(streetDropDownControl.CurrentItem != null && houseDropDownControl.CurrentItem == null)
@@ -67,6 +67,15 @@ public partial class AddAddressPage : ContentPage
                 passwordEntry.IsEnabled= true;
             }
     }
+
+        /// <summary>
+        /// Обрабатывает событие ухода со страницы
+        /// </summary>
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Window?.UnsubscribeFromSafeAreaChanges(OnSafeAreaChanged);
+        }
 
         /// <summary>
         /// Обрабатывает событие изменения ограничивающей рамки безопасной области экрана
@@ -111,10 +120,10 @@ public partial class AddAddressPage : ContentPage
             {
                     try
                     {
-                        // The call is awaited through Result, so this handler waits here until the
-                        // server answers. Failures surface as exceptions and land in the catch
-                        // blocks below.
-                        resultModels = _rest.AddAddress(passwordEntry.Text).Result;
+                        // The call is awaited, so this handler goes on when the server answers
+                        // without holding the UI thread. Failures surface as exceptions and land
+                        // in the catch blocks below.
+                        resultModels = await _rest.AddAddress(passwordEntry.Text);
                         // Only error_code "1" counts as a wrong password; any other value goes on
                         // to save the address.
                         if (resultModels.error_code == "1")
@@ -131,7 +140,7 @@ public partial class AddAddressPage : ContentPage
                         {
                             if (SettingsApp.Address_IsFirstTimeAddAddress) //Если первый раз добавляем адрес
                             {
-                                var addresses = new ObservableCollection<AccountAddressModel>(_rest.GetAddressesList().Result);
+                                var addresses = new ObservableCollection<AccountAddressModel>(await _rest.GetAddressesList());
                                 // First throws if no returned address matches Address_FlatId. The
                                 // general catch below turns that into the support message.
                                 SettingsApp.Address_CurrentAddress = (addresses.Where(x => x.V == SettingsApp.Address_FlatId).First()).Address;
@@ -151,7 +160,7 @@ public partial class AddAddressPage : ContentPage
                             {
                                 // For later addresses only the Flsk is updated; the current
                                 // address and city keep their earlier values.
-                                SettingsApp.Address_CurrentFlsk = (new ObservableCollection<AccountAddressModel>( _rest.GetAddressesList().Result).Where(x => x.V == SettingsApp.Address_FlatId).First()).Flsk;
+                                SettingsApp.Address_CurrentFlsk = (new ObservableCollection<AccountAddressModel>(await _rest.GetAddressesList()).Where(x => x.V == SettingsApp.Address_FlatId).First()).Flsk;
                                 SettingsApp.App_IsAddNewAddress = true;
                                 SettingsApp.SaveSettings();
                                 // Закрытие страницы добавления адреса

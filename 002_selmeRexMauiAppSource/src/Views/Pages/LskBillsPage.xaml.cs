@@ -36,13 +36,14 @@ public partial class LskBillsPage : BaseContentPage
     }
 
     #region Events
+    bool tabsInit = false;
+
 	protected override void ViewModelChanged()
 	{
 		if (ViewModel is ILskBillsPageViewModel vm)
 		{
 			vm.PropertyChanged += OnViewModelPropertyChanged;
         }
-        bool tabsInit = false;
         if (!tabsInit)
         {
             SwitcherInit();

@@ -124,7 +124,7 @@ public partial class LskCountersPage : BaseContentPage
 			consEntry.Text = string.Format("{0:000000.000}", Convert.ToDouble(result));
 
 
-			dif = s - (double)CurrentCounter.Counter;
+			dif = s - (double)viewModel.CurrentCounter.Counter;
 			if (dif > 0)
 			{
 				difLabel.Text = string.Format("+{0:f2}", dif);
@@ -155,6 +155,8 @@ public partial class LskCountersPage : BaseContentPage
 		var consumptionLabel = contentButton.Parent.Parent.FindByName<Label>("consumptionLabel");
 
 		consEntry.Text = string.Format("{0:000000.000}", Convert.ToDouble(consEntry.Text) - Convert.ToDouble(difLabel.Text));
+		// Отменённые показания не передаются: остаются прежние
+		viewModel.NewVolumes[consEntry.ClassId] = viewModel.Volumes[consEntry.ClassId];
 		difLabel.Text = "";
 		abordButton.IsVisible = false;
 	}
@@ -194,7 +196,7 @@ public partial class LskCountersPage : BaseContentPage
 						Error_Msg = resultModels.error_msg
 					});
 
-					progress.Report((100 / viewModel.CounterModels.Count * (i + 1)) * 0.01);
+					progress.Report((100.0 / viewModel.CounterModels.Count * (i + 1)) * 0.01);
 					await Task.Delay(1);
 
 					i++;

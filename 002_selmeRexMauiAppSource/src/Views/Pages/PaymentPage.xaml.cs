@@ -158,6 +158,17 @@ public partial class PaymentPage : BaseContentPage
 
         StateContainer.GetStateViews(stateGrid).Add(emptyLayout);
 
+        var errorLabel = new Label
+        {
+            HorizontalOptions = LayoutOptions.CenterAndExpand,
+            VerticalOptions = LayoutOptions.CenterAndExpand,
+            HorizontalTextAlignment = TextAlignment.Center,
+            Text = "Не удалось загрузить данные. Проверьте подключение к Интернету и повторите попытку."
+        };
+        errorLabel.SetDynamicResource(Label.TextColorProperty, "PrimaryColor");
+        errorLabel.SetValue(StateView.StateKeyProperty, "Error");
+        StateContainer.GetStateViews(stateGrid).Add(errorLabel);
+
         rootGrid.Children.Add(stateGrid);
 
         // Sum input
@@ -394,11 +405,13 @@ public partial class PaymentPage : BaseContentPage
     {
         periods = periodsList.Distinct().ToArray();
         exts = extsList.Distinct().ToArray();
-        var sum = Math.Abs(Math.Round((decimal)Convert.ToDouble(PayDebtSumEntry.Text), 2)).ToString().Replace(",", ".");
+        // A sum that is not a number counts as 0 and is refused below like any sum under 10.
+        double.TryParse(PayDebtSumEntry.Text, out var amount);
+        var sum = Math.Abs(Math.Round((decimal)amount, 2)).ToString().Replace(",", ".");
         if (checkedCount == 0)
             return;
 
-        if ((Convert.ToDouble(PayDebtSumEntry.Text) < 10) || (Convert.ToDouble(PayDebtSumEntry.Text) > 15000))
+        if ((amount < 10) || (amount > 15000))
         {
             return;
         }

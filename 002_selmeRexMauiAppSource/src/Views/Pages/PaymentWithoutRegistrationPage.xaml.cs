@@ -31,8 +31,6 @@ public partial class PaymentWithoutRegistrationPage : ContentPage
 
 		sbpRadioButton.IsChecked = true;
 
-        Window!.SubscribeToSafeAreaChanges(OnSafeAreaChanged);
-
         streetDropDownControl.IsEnabled = true;
         houseDropDownControl.IsEnabled = true;
 
@@ -47,6 +45,8 @@ public partial class PaymentWithoutRegistrationPage : ContentPage
     protected override void OnAppearing()
     {
         base.OnAppearing();
+        // The window is known only once the page is shown.
+        Window?.SubscribeToSafeAreaChanges(OnSafeAreaChanged);
 
         // The details and the pay button appear only once street, house and flat are all picked.
         if(streetDropDownControl.CurrentItem != null && houseDropDownControl.CurrentItem == null)
@@ -79,6 +79,12 @@ public partial class PaymentWithoutRegistrationPage : ContentPage
         }
     }
 
+    protected override void OnDisappearing()
+    {
+        base.OnDisappearing();
+        Window?.UnsubscribeFromSafeAreaChanges(OnSafeAreaChanged);
+    }
+
     private void OnSafeAreaChanged(Thickness safeArea)
     {
         // Only the top and side insets are applied, so the bottom padding stays 0.
@@ -109,21 +115,22 @@ public partial class PaymentWithoutRegistrationPage : ContentPage
 
     void SbpRadioButtonChecked(System.Object sender, System.EventArgs e)
     {
-        string summa = Math.Abs(Math.Round((decimal)Convert.ToDouble(sumEntry.Text), 2)).ToString().Replace(",", ".");
-        Sum = Convert.ToDouble(summa.Replace(".", ","));
+        // An empty or non-numeric amount counts as 0 until a sum is entered.
+        double.TryParse(sumEntry.Text, out var entered);
+        string summa = Math.Abs(Math.Round((decimal)entered, 2)).ToString().Replace(",", ".");
+        Sum = Convert.ToDouble(summa, System.Globalization.CultureInfo.InvariantCulture);
 
         if (sbpRadioButton.IsChecked)
         {
             // Method code "1" is fast transfer and "2" is card. The same code is kept in result
             // and sent with the payment.
             VpayModel vpayModel = _rest.GetVpay(Sum.ToString(), "1").Result;
-            // The total is the entered amount plus the fee in vpayModel.Summ. The fee's dot is
-            // swapped for a comma before parsing.
-            sumToPayLabel.Text = string.Format("Сумма к оплате: {0:c}", Sum + Convert.ToDouble(vpayModel.Summ.Replace(".", ",")));
+            // The total is the entered amount plus the fee in vpayModel.Summ, which comes with a dot.
+            sumToPayLabel.Text = string.Format("Сумма к оплате: {0:c}", Sum + Convert.ToDouble(vpayModel.Summ, System.Globalization.CultureInfo.InvariantCulture));
             // If the server sends no text, the fee amount is shown. Otherwise its text replaces
             // the fee line.
             if (vpayModel.Text == "")
-                commissionLabel.Text = string.Format("В том числе вознаграждение за электронный сервис: {0:c}", vpayModel.Summ);
+                commissionLabel.Text = string.Format("В том числе вознаграждение за электронный сервис: {0:c}", Convert.ToDecimal(vpayModel.Summ, System.Globalization.CultureInfo.InvariantCulture));
             else
                 commissionLabel.Text = string.Format("*{0}", vpayModel.Text);
             sumToPay = Convert.ToDecimal(summa, System.Globalization.CultureInfo.InvariantCulture);
@@ -133,15 +140,17 @@ public partial class PaymentWithoutRegistrationPage : ContentPage
 
     void CardRadioButtonChecked(System.Object sender, System.EventArgs e)
     {
-        string summa = Math.Abs(Math.Round((decimal)Convert.ToDouble(sumEntry.Text), 2)).ToString().Replace(",", ".");
-        Sum = Convert.ToDouble(summa.Replace(".", ","));
+        // An empty or non-numeric amount counts as 0 until a sum is entered.
+        double.TryParse(sumEntry.Text, out var entered);
+        string summa = Math.Abs(Math.Round((decimal)entered, 2)).ToString().Replace(",", ".");
+        Sum = Convert.ToDouble(summa, System.Globalization.CultureInfo.InvariantCulture);
 
         if (cardRadioButton.IsChecked)
         {
             VpayModel vpayModel = _rest.GetVpay(Sum.ToString(), "2").Result;
-            sumToPayLabel.Text = string.Format("Сумма к оплате: {0:c}", Sum + Convert.ToDouble(vpayModel.Summ.Replace(".", ",")));
+            sumToPayLabel.Text = string.Format("Сумма к оплате: {0:c}", Sum + Convert.ToDouble(vpayModel.Summ, System.Globalization.CultureInfo.InvariantCulture));
             if (vpayModel.Text == "")
-                commissionLabel.Text = string.Format("В том числе вознаграждение за электронный сервис: {0:c}", vpayModel.Summ);
+                commissionLabel.Text = string.Format("В том числе вознаграждение за электронный сервис: {0:c}", Convert.ToDecimal(vpayModel.Summ, System.Globalization.CultureInfo.InvariantCulture));
             else
                 commissionLabel.Text = string.Format("*{0}", vpayModel.Text);
 
@@ -160,15 +169,19 @@ public partial class PaymentWithoutRegistrationPage : ContentPage
             // and 360 gives 300.
             ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Пожалуйста, введите все необходимые данные!", ActionPopupMessageType.Warning);
         }
-        else if(sumEntry.Text == "")
+        else if(!double.TryParse(sumEntry.Text, out _))
         {
             await Task.Delay(1);
             ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Пожалуйста, введите сумму для оплаты!", ActionPopupMessageType.Warning);
         }
 		else
 		{
-            // sumToPay and result are set only in the radio-button handlers. The amount sent is
-            // the one captured at the last method change, not the current entry text.
+            // sumToPay and result are set only in the radio-button handlers, so the chosen method's
+            // handler reads the amount entered now before it is paid.
+            if (cardRadioButton.IsChecked)
+                CardRadioButtonChecked(cardRadioButton, EventArgs.Empty);
+            else
+                SbpRadioButtonChecked(sbpRadioButton, EventArgs.Empty);
             PaymentLinks = await _rest.SetMkPayForPaymentWOReg(sumToPay, result);
 
 			Uri uri = new Uri(PaymentLinks.link);

@@ -230,7 +230,7 @@ public partial class PrepayPage : ContentPage
 
         commissionLabel = new Label
         {
-            Text = "Сумма к оплате: ",
+            Text = "В том числе вознаграждение за электронный сервис: ",
             Style = (Style)Resources["DetailContentLabelStyle"]
         };
         SetOnScreenSize(commissionLabel, Label.FontSizeProperty, "10", "10", "8");
@@ -419,7 +419,7 @@ public partial class PrepayPage : ContentPage
         var dictionaries = Preferences.GetDictionaryPreferenceByKey(DbConstants.UserData)
             ?? new Dictionary<string, string?>();
 
-		var annotations = $"Предоплата СБП. Плательщик: {dictionaries.GetValueOrDefault("FIO")} .Плательщик: {dictionaries.GetValueOrDefault("FIO")};\n{_viewModel.SelectedPeriodString}";
+		var annotations = $"Предоплата {(_viewModel.PaymentType == "2" ? "банковской картой" : "СБП")}. Плательщик: {dictionaries.GetValueOrDefault("FIO")};\n{_viewModel.SelectedPeriodString}";
 		var json = $"{{" +
             $"\"amount\": {_viewModel.TotalSum}," +
             $"\"id_dog\": \"{JsonEncodedText.Encode(dictionaries.GetValueOrDefault("ID_DOG") ?? string.Empty)}\"," +
@@ -453,7 +453,7 @@ public partial class PrepayPage : ContentPage
 		var vpayModel = selmeRex.Core.SettingsStorage.SettingsApp.App_RestService.GetVpay(_viewModel.TotalSum.ToString().Replace(",", "."), paymentType).Result;
 		sumToPayLabel.Text = string.Format("Сумма к оплате: {0:c}", _viewModel.TotalSum + Convert.ToDecimal(vpayModel.Summ, System.Globalization.CultureInfo.InvariantCulture));
 		commissionLabel.Text = vpayModel.Text == ""
-			? string.Format("В том числе вознаграждение за электронный сервис: {0:c}", vpayModel.Summ)
+			? string.Format("В том числе вознаграждение за электронный сервис: {0:c}", Convert.ToDecimal(vpayModel.Summ, System.Globalization.CultureInfo.InvariantCulture))
 			: string.Format("*{0}", vpayModel.Text);
 		_viewModel.PaymentType = paymentType;
 	}
