@@ -152,7 +152,7 @@ namespace selmeRex.Core.Models
         {
             get
             {
-                return Convert.ToDouble(Counter);
+                return Counter;
             }
         }
 

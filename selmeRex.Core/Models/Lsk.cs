@@ -6,7 +6,7 @@ namespace selmeRex.Core.Models
     public class Lsk
     {
         /// <summary>
-        /// Тип доступа (авторизован или не авторизован).
+        /// Тип иллюстрации (время года и суток).
         /// </summary>
         public IllustrationConditionType Type { get; init; }
 

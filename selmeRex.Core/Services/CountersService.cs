@@ -14,12 +14,12 @@ public class CountersService : ICountersService
         var counters = restService.GetCounters(lskId)
             .Result;
 
-        var countersWithVSLabel = new List<CounterModel>();
+        var countersList = new List<CounterModel>();
         foreach (var counter in counters)
         {
-            countersWithVSLabel.Add(counter);
+            countersList.Add(counter);
         }
 
-        return countersWithVSLabel;
+        return countersList;
     }
 }

@@ -195,7 +195,7 @@ namespace selmeRex.Core.Services
             string counterId)
         {
             // A comma decimal separator is changed to a dot, e.g. "12,5" is sent as "12.5".
-            var url = $"app_hint.php?t=setcounter&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&volume={volume.ToString().Replace(",",".")}&num={num}&crc={crc}&counterid={counterId}";
+            var url = $"app_hint.php?t=setcounter&k={(await GetAccessToken().ConfigureAwait(false)).Token}&v={SettingsApp.Address_FlatId}&volume={volume.Replace(",",".")}&num={num}&crc={crc}&counterid={counterId}";
             return await GetAsync<ApiResultModel>(url).ConfigureAwait(false);
         }
 

@@ -51,8 +51,7 @@ namespace selmeRex.Core.Services.Base
             var result = await _httpClient.GetAsync(new Uri(_httpClient.BaseAddress, resource)).ConfigureAwait(false);
             // A non-2xx status throws here, so the body is never deserialized.
             result.EnsureSuccessStatusCode();
-            var json = await result.Content.ReadAsStringAsync().ConfigureAwait(false);
-            return json;
+            return await result.Content.ReadAsStringAsync().ConfigureAwait(false);
         }
 
         // Helper to make POST requests when making a call to the API
