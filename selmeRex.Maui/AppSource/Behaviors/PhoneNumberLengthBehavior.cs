@@ -40,13 +40,13 @@ namespace selmeRex.Maui.AppSource.Behaviors
             {
                 if (entry.Text.Length < MinLength)
                 {
-                    ((Entry)sender).TextColor = Colors.Red;
+                    entry.TextColor = Colors.Red;
                 }
                 else
                 {
                     // At full length the colour comes from the "Black" application resource.
                     Application.Current.Resources.TryGetValue("Black", out object? mColor);
-                    ((Entry)sender).TextColor = (Color)mColor;
+                    entry.TextColor = (Color)mColor;
                 }
             }
         }

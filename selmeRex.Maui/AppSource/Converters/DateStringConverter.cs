@@ -13,8 +13,7 @@ namespace selmeRex.Maui.AppSource.Converters
             var dateTime = DateTime.ParseExact(partToReplace, "yyyyMMddHHmmss", null);
             // Replace swaps every occurrence of those 14 characters, formatted in the current
             // culture.
-            var result = sub.Replace(partToReplace, dateTime.ToString());
-            return result;
+            return sub.Replace(partToReplace, dateTime.ToString());
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -8,7 +8,7 @@ namespace selmeRex.Maui.AppSource.Models
         /// <summary>
         /// Starts at 1, the unscaled size.
         /// </summary>
-        private double imageScale = Convert.ToDouble(1);
+        private double imageScale = 1;
         private bool isImageScaleAnimated;
         /// <summary>
         /// Counter and Position are init-only; they are fixed when the converter builds the item.

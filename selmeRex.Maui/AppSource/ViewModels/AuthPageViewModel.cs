@@ -132,7 +132,7 @@ namespace selmeRex.Maui.AppSource.ViewModels
                 catch (Exception ex)
                 {
                     AiForms.Dialogs.Loading.Instance.Hide();
-                    ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Что-то пошло не так. Если проблема не устранена, пожалуйста, свяжитесь со службой поддержки по адресу xxx@xxx с сообщением об ошибке: " + ex.Message.ToString(), ActionPopupMessageType.Error);
+                    ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Что-то пошло не так. Если проблема не устранена, пожалуйста, свяжитесь со службой поддержки по адресу xxx@xxx с сообщением об ошибке: " + ex.Message, ActionPopupMessageType.Error);
                 }
             });
         }
@@ -195,7 +195,7 @@ namespace selmeRex.Maui.AppSource.ViewModels
                 catch (Exception ex)
                 {
                     AiForms.Dialogs.Loading.Instance.Hide();
-                    ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Что-то пошло не так. Если проблема не устранена, пожалуйста, свяжитесь со службой поддержки по адресу xxx@xxx с сообщением об ошибке: " + ex.Message.ToString(), ActionPopupMessageType.Error);
+                    ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400), "Что-то пошло не так. Если проблема не устранена, пожалуйста, свяжитесь со службой поддержки по адресу xxx@xxx с сообщением об ошибке: " + ex.Message, ActionPopupMessageType.Error);
                 }
             });   
         }

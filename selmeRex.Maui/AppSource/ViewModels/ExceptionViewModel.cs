@@ -13,7 +13,7 @@ namespace selmeRex.Maui.AppSource.ViewModels
         /// Only the two listed modes set the state. Any other mode leaves IsErrorState false and
         /// the message and image null.
         /// </summary>
-        public ExceptionViewModel(ExceptionMode exceptionMode, object _exception)
+        public ExceptionViewModel(ExceptionMode exceptionMode, object error)
         {
             switch (exceptionMode)
             {
@@ -22,8 +22,8 @@ namespace selmeRex.Maui.AppSource.ViewModels
                         IsErrorState = true;
                         // The cast gives null for anything that is not an Exception, so callers in
                         // this mode must pass one or the message line below throws.
-                        Exception exception = _exception as Exception;
-                        ErrorMessage = "Что-то пошло не так. Если проблема не устранена, пожалуйста, свяжитесь со службой поддержки по адресу xxx@xxx с сообщением об ошибке:" + Environment.NewLine + Environment.NewLine + exception.Message.ToString();
+                        Exception exception = error as Exception;
+                        ErrorMessage = "Что-то пошло не так. Если проблема не устранена, пожалуйста, свяжитесь со службой поддержки по адресу xxx@xxx с сообщением об ошибке:" + Environment.NewLine + Environment.NewLine + exception.Message;
                         ErrorImage = "common_icons_icon_error.svg";
                         break;
                     }

@@ -49,25 +49,25 @@ namespace selmeRex.Maui.AppSource.ViewModels
                     PaymentCurrentState = "Success";
                     // Every record except period "999999" and service "233" is grouped by Period,
                     // e.g. periods P1, P1, P2 give groups P1 (2 items) and P2 (1).
-                    var d = PayDebtModels
+                    var periodGroups = PayDebtModels
                     .Where(Model => Model.Period != "999999")
                     .Where(Model => Model.Serv != "233")
                     .GroupBy(Model => Model.Period)
                     .Select(Group => new Grouping<string, PayDebtModel>(Group.Key, Group));
                     // Records with period "999999" are grouped by OrgName instead. Service "233"
                     // is not filtered out here.
-                    var f = PayDebtModels
+                    var directContractGroups = PayDebtModels
                     .Where(Model => Model.Period == "999999")
                     .GroupBy(Model => Model.OrgName)
                     .Select(Group => new Grouping<string, PayDebtModel>(Group.Key, Group));
                     // Union compares Grouping instances by reference, so no group is dropped.
                     // Period groups come before organisation groups.
-                    PayDebtModelsGrouped = new ObservableCollection<Grouping<string, PayDebtModel>>(d.Union(f).ToList());
+                    PayDebtModelsGrouped = new ObservableCollection<Grouping<string, PayDebtModel>>(periodGroups.Union(directContractGroups).ToList());
                     // The detailed list holds the same collection instance as PayDebtModels, not a
                     // copy.
                     PayDebtModelsDetailed = PayDebtModels;
                 }
-                catch (Exception E)
+                catch (Exception)
                 {
                     // A failed request (no network, say) shows the error instead of loading forever.
                     PaymentCurrentState = "Error";
@@ -83,6 +83,6 @@ namespace selmeRex.Maui.AppSource.ViewModels
     {
         public K Name { get; private set; }
         public IEnumerable<T> ItemsList { get; private set; }
-        public Grouping(K name, IEnumerable<T> Items) : base(Items) { Name = name; ItemsList = Items; }
+        public Grouping(K name, IEnumerable<T> items) : base(items) { Name = name; ItemsList = items; }
     }
 }
