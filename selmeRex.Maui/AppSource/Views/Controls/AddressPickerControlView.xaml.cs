@@ -48,8 +48,7 @@ public partial class AddressPickerControlView : BasePopupPage
     void UpdateShadowOffset(double scrollY)
     {
         // convert scroll position to an offset capped at 1.0
-        var newOffset = (float)Math.Min(0.1 + scrollY / (darkShadow.HeightRequest * 2), 1);
-        darkShadow.Offset = newOffset;
+        darkShadow.Offset = (float)Math.Min(0.1 + scrollY / (darkShadow.HeightRequest * 2), 1);
     }
 
     void OnSafeAreaChanged(Thickness safeArea) // updates safe area
@@ -111,11 +110,11 @@ public partial class AddressPickerControlView : BasePopupPage
 
     void SearchEntryTextChanged(object sender, TextChangedEventArgs e)
     {
-        var searchTextIsNull = !string.IsNullOrEmpty(e.NewTextValue);
+        var hasSearchText = !string.IsNullOrEmpty(e.NewTextValue);
 
-        if (resetSearchButtonBorder.IsVisible != searchTextIsNull)
+        if (resetSearchButtonBorder.IsVisible != hasSearchText)
         {
-            resetSearchButtonBorder.IsVisible = searchTextIsNull;
+            resetSearchButtonBorder.IsVisible = hasSearchText;
         }
     }
 

@@ -8,11 +8,11 @@ public partial class CountersResultPopup : Popup
     public List<CountersResultsPopupModel> Results
     { get; set; }
 
-    public CountersResultPopup(double width, List<CountersResultsPopupModel> _results)
+    public CountersResultPopup(double width, List<CountersResultsPopupModel> results)
 	{
         InitializeComponent();
 
-        Results = _results;
+        Results = results;
 
         BindingContext = this;      
     }

@@ -33,8 +33,8 @@ namespace selmeRex.Maui.AppSource.Views.Controls
 
 		async void CloseButtonClicked(object sender, EventArgs e)
 		{
-			var but = sender as Button;
-			if (but.Text == "Ок")
+			var button = sender as Button;
+			if (button.Text == "Ок")
 			{
 				try
 				{
