@@ -181,7 +181,7 @@ public partial class AddAddressPage : ContentPage
                     {
                         AiForms.Dialogs.Loading.Instance.Hide();
                         ShowActionPopup(Math.Min(SettingsApp.App_PopupWidth - 60, 400),
-                                                    "Что-то пошло не так. Если проблема не устранена, пожалуйста, свяжитесь со службой поддержки по адресу xxx@xxx с сообщением об ошибке: " + ex!.Message.ToString(),
+                                                    "Что-то пошло не так. Если проблема не устранена, пожалуйста, свяжитесь со службой поддержки по адресу xxx@xxx с сообщением об ошибке: " + ex.Message.ToString(),
                                                     ActionPopupMessageType.Warning);
                     }
             }

@@ -67,7 +67,7 @@ public partial class LskBillsPage : BaseContentPage
     private async void SwitcherInit()
     {
         await Task.Delay(170);
-        ((System.Windows.Input.ICommand)WeakReferenceMessenger.Default.Send(new RefreshLskCounsRequestMessage(TabHost.SelectedIndex)))?
+        WeakReferenceMessenger.Default.Send(new RefreshLskCounsRequestMessage(TabHost.SelectedIndex))?
         .Execute(null);
     }
 

@@ -25,7 +25,7 @@ public partial class LskCountersPage : BaseContentPage
 	private IRestService _rest;
 	private ILskCountersPageViewModel viewModel => BindingContext as ILskCountersPageViewModel;
 	private ApiResultModel resultModels = new ApiResultModel();
-	private int i = 0;
+	private int counterIndex = 0;
 
 	double lastCenterItemIndex;
 	const double CounterValueChangeViewHeight = 130;
@@ -74,30 +74,30 @@ public partial class LskCountersPage : BaseContentPage
 
 	private void LskCountersPageSizeChanged(object sender, EventArgs e)
 	{
-		var r = Width / 2;
-		roundRectangle.CornerRadius = new CornerRadius(r, r, 0, 0);
+		var radius = Width / 2;
+		roundRectangle.CornerRadius = new CornerRadius(radius, radius, 0, 0);
 	}
 
 	private void CarouselViewScrolled(object sender, ItemsViewScrolledEventArgs e)
 	{
-		var i = sender as CarouselView;	
+		var carousel = sender as CarouselView;	
 		if (lastCenterItemIndex != e.CenterItemIndex)
 		{
-			UpdateImageScales(i, e.CenterItemIndex);
+			UpdateImageScales(carousel, e.CenterItemIndex);
 		}
 
 		lastCenterItemIndex = e.CenterItemIndex;
 
-		var vm = i.CurrentItem as CounterCarouselItemViewModel;
+		var vm = carousel.CurrentItem as CounterCarouselItemViewModel;
 		CurrentCounter = vm.Counter;
 	}
 
 	private void CarouselViewPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 	{
-		var i = sender as CarouselView;
+		var carousel = sender as CarouselView;
 		if (e.PropertyName == CarouselView.ItemsSourceProperty.PropertyName)
 		{
-			UpdateImageScales(i, viewModel.CurrentCounterIndex);
+			UpdateImageScales(carousel, viewModel.CurrentCounterIndex);
 		}
 	}
 
@@ -113,31 +113,31 @@ public partial class LskCountersPage : BaseContentPage
 		var consumptionLabel = consEntry.Parent.Parent.FindByName<Label>("consumptionLabel");
 		var abordButtonBorder = consEntry.Parent.Parent.FindByName<Border>("abordButtonBorder");
 
-		var r = new ChangeCounterReadingsPopup(Math.Min(SettingsStorage.SettingsApp.App_PopupWidth - 60, 400), viewModel.CurrentCounter);
+		var popup = new ChangeCounterReadingsPopup(Math.Min(SettingsStorage.SettingsApp.App_PopupWidth - 60, 400), viewModel.CurrentCounter);
 
-		var result = await this.ShowPopupAsync(r);
+		var result = await this.ShowPopupAsync(popup);
 
-		if (result is double s)
+		if (result is double newReading)
 		{
-			viewModel.NewVolumes[consEntry.ClassId] = Convert.ToDouble(result).ToString();
+			viewModel.NewVolumes[consEntry.ClassId] = newReading.ToString();
 
-			consEntry.Text = string.Format("{0:000000.000}", Convert.ToDouble(result));
+			consEntry.Text = string.Format("{0:000000.000}", newReading);
 
 
-			dif = s - (double)viewModel.CurrentCounter.Counter;
+			dif = newReading - viewModel.CurrentCounter.Counter;
 			if (dif > 0)
 			{
 				difLabel.Text = string.Format("+{0:f2}", dif);
 				difLabel.TextColor = Colors.Green;
 				abordButtonBorder.IsVisible = true;
 			}
-			else if (dif == (double)0)
+			else if (dif == 0)
 			{
 				difLabel.Text = "";
 				abordButtonBorder.IsVisible = false;
 				consumptionLabel.IsVisible = false;
 			}
-			else if (dif < (double)0)
+			else if (dif < 0)
 			{
 				difLabel.Text = string.Format("{0:f2}", dif);
 				difLabel.TextColor = Colors.Red;
@@ -165,12 +165,12 @@ public partial class LskCountersPage : BaseContentPage
 	{
 		await SetCountersValues();
 		
-		var r = new CountersResultPopup(Math.Min(SettingsStorage.SettingsApp.App_PopupWidth - 60, 400), Results);
-		var result = await this.ShowPopupAsync(r);
+		var popup = new CountersResultPopup(Math.Min(SettingsStorage.SettingsApp.App_PopupWidth - 60, 400), Results);
+		await this.ShowPopupAsync(popup);
 
 		await Task.Delay(500);
 		viewModel.ReloadCounters();
-		i = 0;
+		counterIndex = 0;
 		Results.Clear();
 	}
 
@@ -187,7 +187,7 @@ public partial class LskCountersPage : BaseContentPage
 
 				{
 					var cons = GetCons(counter.Counter_id);
-					resultModels = await _rest.SetCounters(cons, viewModel.CounterModels.Count - i, counter.Crc, counter.Counter_id);
+					resultModels = await _rest.SetCounters(cons, viewModel.CounterModels.Count - counterIndex, counter.Crc, counter.Counter_id);
 
 					Results.Add(new CountersResultsPopupModel()
 					{
@@ -196,18 +196,18 @@ public partial class LskCountersPage : BaseContentPage
 						Error_Msg = resultModels.error_msg
 					});
 
-					progress.Report((100.0 / viewModel.CounterModels.Count * (i + 1)) * 0.01);
+					progress.Report((100.0 / viewModel.CounterModels.Count * (counterIndex + 1)) * 0.01);
 					await Task.Delay(1);
 
-					i++;
+					counterIndex++;
 				}
 			});
 		});
 	}
 	string GetCons(string key)
 	{
-		var a = Convert.ToDouble(viewModel.NewVolumes[key]) - Convert.ToDouble(viewModel.Volumes[key]);
+		var consumption = Convert.ToDouble(viewModel.NewVolumes[key]) - Convert.ToDouble(viewModel.Volumes[key]);
 		viewModel.Volumes[key] = viewModel.NewVolumes[key];
-		return Math.Round(a, 2).ToString();
+		return Math.Round(consumption, 2).ToString();
 	}
 }

@@ -61,7 +61,6 @@ public partial class MainMenuPage : BaseContentPage
         base.OnAppearing();
 
         // If a new address is added then we need to let ViewModel know of it
-        string authId = SettingsApp.Auth_AuthId;
         if (SettingsApp.App_IsAddNewAddress)
         {
             viewModel.GetLsksCommand.Execute(null);

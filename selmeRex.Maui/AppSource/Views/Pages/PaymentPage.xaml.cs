@@ -418,8 +418,7 @@ public partial class PaymentPage : BaseContentPage
 
         await Task.Run(async () =>
         {
-            var NewPayDebtModels = await _rest.SetPrepay(sum, periods, exts);
-            PayDebtModels = NewPayDebtModels;
+            PayDebtModels = await _rest.SetPrepay(sum, periods, exts);
         });
 
         await Navigation.PushModalAsync(new PrepayPage(PayDebtModels, sum, periods, exts));

@@ -22,7 +22,7 @@ public partial class PaymentWithoutRegistrationPage : ContentPage
 
     double Sum = new();
     decimal sumToPay = new();
-    string result;
+    string paymentType;
 
     public PaymentWithoutRegistrationPage()
 	{
@@ -122,7 +122,7 @@ public partial class PaymentWithoutRegistrationPage : ContentPage
 
         if (sbpRadioButton.IsChecked)
         {
-            // Method code "1" is fast transfer and "2" is card. The same code is kept in result
+            // Method code "1" is fast transfer and "2" is card. The same code is kept in paymentType
             // and sent with the payment.
             VpayModel vpayModel = _rest.GetVpay(Sum.ToString(), "1").Result;
             // The total is the entered amount plus the fee in vpayModel.Summ, which comes with a dot.
@@ -134,7 +134,7 @@ public partial class PaymentWithoutRegistrationPage : ContentPage
             else
                 commissionLabel.Text = string.Format("*{0}", vpayModel.Text);
             sumToPay = Convert.ToDecimal(summa, System.Globalization.CultureInfo.InvariantCulture);
-            result = "1";
+            paymentType = "1";
         }
     }
 
@@ -155,7 +155,7 @@ public partial class PaymentWithoutRegistrationPage : ContentPage
                 commissionLabel.Text = string.Format("*{0}", vpayModel.Text);
 
             sumToPay = Convert.ToDecimal(summa, System.Globalization.CultureInfo.InvariantCulture);
-            result = "2";
+            paymentType = "2";
         }
     }
 
@@ -176,13 +176,13 @@ public partial class PaymentWithoutRegistrationPage : ContentPage
         }
 		else
 		{
-            // sumToPay and result are set only in the radio-button handlers, so the chosen method's
+            // sumToPay and paymentType are set only in the radio-button handlers, so the chosen method's
             // handler reads the amount entered now before it is paid.
             if (cardRadioButton.IsChecked)
                 CardRadioButtonChecked(cardRadioButton, EventArgs.Empty);
             else
                 SbpRadioButtonChecked(sbpRadioButton, EventArgs.Empty);
-            PaymentLinks = await _rest.SetMkPayForPaymentWOReg(sumToPay, result);
+            PaymentLinks = await _rest.SetMkPayForPaymentWOReg(sumToPay, paymentType);
 
 			Uri uri = new Uri(PaymentLinks.link);
 			await Browser.Default.OpenAsync(uri, BrowserLaunchMode.SystemPreferred);

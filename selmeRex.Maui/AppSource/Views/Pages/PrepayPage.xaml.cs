@@ -416,15 +416,15 @@ public partial class PrepayPage : ContentPage
 
     private async void PaymentButtonClicked(object? sender, EventArgs e)
     {
-        var dictionaries = Preferences.GetDictionaryPreferenceByKey(DbConstants.UserData)
+        var userData = Preferences.GetDictionaryPreferenceByKey(DbConstants.UserData)
             ?? new Dictionary<string, string?>();
 
-		var annotations = $"Предоплата {(_viewModel.PaymentType == "2" ? "банковской картой" : "СБП")}. Плательщик: {dictionaries.GetValueOrDefault("FIO")};\n{_viewModel.SelectedPeriodString}";
+		var annotations = $"Предоплата {(_viewModel.PaymentType == "2" ? "банковской картой" : "СБП")}. Плательщик: {userData.GetValueOrDefault("FIO")};\n{_viewModel.SelectedPeriodString}";
 		var json = $"{{" +
             $"\"amount\": {_viewModel.TotalSum}," +
-            $"\"id_dog\": \"{JsonEncodedText.Encode(dictionaries.GetValueOrDefault("ID_DOG") ?? string.Empty)}\"," +
+            $"\"id_dog\": \"{JsonEncodedText.Encode(userData.GetValueOrDefault("ID_DOG") ?? string.Empty)}\"," +
             $"\"id_service\": \"{JsonEncodedText.Encode(Convert.ToString(_viewModel.ServiceId) ?? string.Empty)}\"," +
-            $"\"phone\": \"{JsonEncodedText.Encode(dictionaries.GetValueOrDefault("PHONE") ?? string.Empty)}\"," +
+            $"\"phone\": \"{JsonEncodedText.Encode(userData.GetValueOrDefault("PHONE") ?? string.Empty)}\"," +
             $"\"annotation\":\"{JsonEncodedText.Encode(annotations)}\"}}\n";
 
         if (Connectivity.NetworkAccess == NetworkAccess.Internet)
