@@ -8,8 +8,8 @@ using selmeRex.Maui.AppSource.ViewModels;
 namespace selmeRex.Tests;
 
 /// <summary>
-/// J11 bills, J12 counters and readings, J13 counter details, J14 payment history, J15 the managing
-/// company, for the account opened on the main menu.
+/// Bills, counters and readings, counter details, payment history and the managing company,
+/// for the account opened on the main menu.
 /// </summary>
 [Collection("portal")]
 public class AccountPagesTests

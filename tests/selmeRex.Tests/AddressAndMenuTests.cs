@@ -4,7 +4,7 @@ using selmeRex.Core.Particle.Controls;
 namespace selmeRex.Tests;
 
 /// <summary>
-/// J5 adding addresses, J7 the main menu, J8 deleting, J9 the app menu, J10 technical support.
+/// Adding addresses, the main menu, deleting, the app menu and technical support.
 /// </summary>
 [Collection("portal")]
 public class AddressAndMenuTests

@@ -1,7 +1,7 @@
 namespace selmeRex.Tests;
 
 /// <summary>
-/// J1: the first screen App picks.
+/// The first screen App picks.
 /// </summary>
 [Collection("portal")]
 public class AppStartTests

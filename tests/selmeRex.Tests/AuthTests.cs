@@ -1,7 +1,7 @@
 namespace selmeRex.Tests;
 
 /// <summary>
-/// J2 sign up, J3 sign in, J4 the policy pages, through AuthPage and its view model in the app.
+/// Sign up, sign in and the policy pages, through AuthPage and its view model in the app.
 /// </summary>
 [Collection("portal")]
 public class AuthTests

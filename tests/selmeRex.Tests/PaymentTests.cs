@@ -4,7 +4,7 @@ using selmeRex.Maui.AppSource.Converters;
 namespace selmeRex.Tests;
 
 /// <summary>
-/// J16 paying chosen debts through the prepay page, J6 paying without registration.
+/// Paying chosen debts through the prepay page, and paying without registration.
 /// </summary>
 [Collection("portal")]
 public class PaymentTests
